@@ -149,6 +149,22 @@ public class FightMember : IDisposable
 			effects.name = member.name + "_effect_list";
 			writeBall = member.GetComponent<WriteBall>();
 			writeBall._luaId = id;
+			// Parts of a character; a member without them (the cue ball) leaves them null.
+			animator = member.GetComponentInChildren<Animator>();
+			audioSource = member.GetComponent<AudioSource>();
+			cc = member.GetComponent<CharacterController>();
+			ct = member.GetComponent<CharacterCtrl>();
+			bc = member.GetComponent<BowlingCtrl>();
+			renderer = GetMemberChild("Body")?.GetComponent<Renderer>();
+			colliderObj = GetMemberChild("Collider");
+			if ((bool)colliderObj)
+			{
+				triggerEvent = colliderObj.TryGetComponent(out TriggerEvent component) ? component : colliderObj.AddComponent<TriggerEvent>();
+				triggerEvent.id = id;
+				triggerEvent.onEnterAction = OnTriggerEnter;
+				triggerEvent.onStayAction = OnTriggerStay;
+			}
+			InitWeapon();
 			// Registers Update on the shared game loop; Dispose removes it again. Calling
 			// Initialize twice adds Update twice.
 			GameLoop.onUpdate = (Action)Delegate.Combine(GameLoop.onUpdate, new Action(Update));

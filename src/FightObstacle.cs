@@ -43,6 +43,7 @@ public class FightObstacle : System.IDisposable
         // The tag must be set before AddColliderOrTrigger, which only wires event components for
         // objects tagged "Ball".
         ChangeTag(obstacle_tag);
+        obstacle.TryGetComponent(out boxCollider);
         ChangeLayer(obstacle_tag);
 
         if (obstacle.TryGetComponent<NumBall>(out numBall))
@@ -356,6 +357,7 @@ public class FightObstacle : System.IDisposable
         id = _id;
         obstacle = Obj;
         ChangeTag(obstacle_tag);
+        obstacle.TryGetComponent(out boxCollider);
         ChangeLayer(obstacle_tag);
 
         AddColliderOrTrigger();

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class FightManager : Singleton<FightManager>
+{
+    public Camera GetCamera()
+    {
+        return Camera.main;
+    }
+}
