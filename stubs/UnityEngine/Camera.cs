@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine (not the engine): Camera with a perspective projection over the whole screen; draws nothing.
+// Stand-in for UnityEngine (not the engine): Camera with a perspective projection over the screen (or its target texture); draws nothing.
 namespace UnityEngine
 {
     public class Camera : Behaviour

@@ -218,16 +218,17 @@ namespace UnityEngine
             return best;
         }
 
-        // First contact of a moving along unit d with b within max; no hit when they overlap at the start.
+        // First contact (gap within Skin) of a moving along unit d with b within max; no hit when they touch at the start.
+        const float Skin = 1e-4f;
         internal static bool Cast(Shape a, Vector3 d, Shape b, float max, out RaycastHit hit)
         {
             hit = default;
             Vector3 ax;
-            if (Gap(a, Vector3.zero, b, out ax) <= 0) return false;
+            if (Gap(a, Vector3.zero, b, out ax) <= Skin) return false;
             float ra = a.r + a.h.magnitude, rb = b.r + b.h.magnitude, lo = 0, hi = Mathf.Min(max, Vector3.Distance(a.c, b.c) + ra + rb), t = hi;
             Vector3 w = b.c - a.c;
             if ((w - d * Mathf.Clamp(Vector3.Dot(w, d), 0, hi)).magnitude > ra + rb) return false;
-            if (Gap(a, d * hi, b, out ax) > 0)
+            if (Gap(a, d * hi, b, out ax) > Skin)
             {
                 // f is convex: search its minimum until a touching offset shows up.
                 float l = 0, r = hi;
@@ -235,12 +236,12 @@ namespace UnityEngine
                 for (int i = 0; i < 100 && t < 0 && r - l > 1e-5f; i++)
                 {
                     float m1 = l + (r - l) / 3, m2 = r - (r - l) / 3, f1 = Gap(a, d * m1, b, out ax), f2 = Gap(a, d * m2, b, out ax);
-                    if (f1 <= 0) t = m1; else if (f2 <= 0) t = m2; else if (f1 < f2) r = m2; else l = m1;
+                    if (f1 <= Skin) t = m1; else if (f2 <= Skin) t = m2; else if (f1 < f2) r = m2; else l = m1;
                 }
                 if (t < 0) return false;
             }
             hi = t;
-            for (int i = 0; i < 60; i++) { float m = (lo + hi) / 2; if (Gap(a, d * m, b, out ax) > 0) lo = m; else hi = m; }
+            for (int i = 0; i < 60; i++) { float m = (lo + hi) / 2; if (Gap(a, d * m, b, out ax) > Skin) lo = m; else hi = m; }
             Gap(a, d * lo, b, out ax);
             Vector3 ac = a.c + d * lo, n, p;
             if (!b.box)
@@ -252,15 +253,14 @@ namespace UnityEngine
             {
                 p = Closest(b, ac);
                 n = ac - p;
-                if (n.magnitude < 1e-4f)
+                if (n.magnitude < 2 * Skin)
                 {
                     Vector3 l = Local(b, p);
                     int k = 0;
-                    for (int i = 1; i < 3; i++) if (Mathf.Abs(Get(l, i)) / Get(b.h, i) > Mathf.Abs(Get(l, k)) / Get(b.h, k)) k = i;
+                    for (int i = 1; i < 3; i++) if (Get(b.h, i) - Mathf.Abs(Get(l, i)) < Get(b.h, k) - Mathf.Abs(Get(l, k))) k = i;
                     n = Axis(b, k) * Mathf.Sign(Get(l, k));
                 }
                 n = n.normalized;
-                if (a.r == 0) p = ac;
             }
             else
             {
