@@ -222,6 +222,7 @@ public class FightMember : IDisposable
 			string relativePath = "Particle/" + name;
 			APP.ABResources.LoadBundle(AssetBundleHelper.StringToAB(StringHelper.GetSplitAB(relativePath)));
 			GameObject gameObject = UnityEngine.Object.Instantiate(GameObjectHelper.GetObjectInABPaths(StringHelper.GetSplitAB(relativePath), StringHelper.StringToSplit(relativePath)));
+			gameObject.name = name;
 			transform = gameObject.transform;
 			transform.parent = effects.transform;
 			transform.localPosition = Vector3.zero;

@@ -109,7 +109,7 @@ namespace UnityEngine
         public bool IsSleeping() => sleeping;
 
         // Sweeps this body's own enabled Sphere and Box colliders along direction against every other
-        // enabled non-trigger collider; bodies already overlapping at the start are not reported.
+        // enabled collider, triggers included (Unity's default); bodies already overlapping at the start are not reported.
         public bool SweepTest(Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity)
         {
             hitInfo = default;
@@ -120,7 +120,7 @@ namespace UnityEngine
             {
                 if (!own.enabled || own.isTrigger || own.attachedRigidbody != this || !Physics.ShapeOf(own, out var a)) continue;
                 foreach (var c in all)
-                    if (c.enabled && !c.isTrigger && c.attachedRigidbody != this && Physics.ShapeOf(c, out var b)
+                    if (c.enabled && c.attachedRigidbody != this && Physics.ShapeOf(c, out var b)
                         && Physics.Cast(a, d, b, found ? hitInfo.distance : maxDistance, out var h))
                     { h.collider = c; hitInfo = h; found = true; }
             }

@@ -1,0 +1,235 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DG.Tweening;
+using FairyGUI;
+using UnityEngine;
+using Xunit;
+
+public class UITests
+{
+    static UIManager UI => UIManager.GetInstance();
+    static UIPackageManager PM => UIPackageManager.GetInstance();
+    static string SA => Application.streamingAssetsPath + "/";
+    static void Put(string path, string text = "") { Directory.CreateDirectory(Path.GetDirectoryName(path)); File.WriteAllText(path, text); }
+    static string Desc(string t) => t + "\n" + t + " title:GTextField@0,0,100,20 img:GLoader@0,0,64,64 model:GLoader3D@0,0,100,100";
+    static void Pkg(string t, bool res = true) { Put(SA + t.ToLower() + "_fui.ab/" + t.ToLower() + "_fui.bytes", Desc(t)); if (res) Directory.CreateDirectory(SA + t.ToLower() + ".ab"); }
+    static GameObject Go(string name, params System.Type[] cs) { var g = new GameObject(name) { tag = name }; foreach (var c in cs) g.AddComponent(c); return g; }
+    static GameObject At(GameObject g, Vector3 pos) { g.transform.position = pos; return g; }
+    // Main camera 10 above the table looking down (screen up = +z), under a rig as the fight camera is.
+    static GameObject Rig() { var r = At(Go("TuiRig"), V(0, 10)); r.transform.rotation = Quaternion.Euler(90, 0, 0); Go("MainCamera", typeof(Camera)).transform.SetParent(r.transform, false); return r; }
+    static GameObject Box(string tag, Vector3 pos, Vector3 size) { var g = At(Go(tag, typeof(BoxCollider)), pos); g.transform.localScale = size; return g; }
+    static void Kill(params Object[] os) { foreach (var o in os) Object.Destroy(o); }
+    static void Near(Vector3 e, Vector3 a) => Assert.True((e - a).magnitude < 0.01f, $"{e} {a}");
+    static void Rot(Vector3 e, Transform t) => Assert.True(Mathf.Abs(Quaternion.Dot(Quaternion.Euler(e), t.rotation)) > 0.99999f, $"{e} {t.eulerAngles}");
+    static Vector3 V(float x, float y, float z = 0) => new Vector3(x, y, z);
+    static List<Vector3> L(params Vector3[] v) => v.ToList();
+
+    [Fact]
+    public void Coordinates()
+    {
+        var rig = Rig();
+        var r = GRoot.inst;
+        r.x = 10; r.scaleX = r.scaleY = 2; // root moved and scaled
+        try
+        {
+            Near(V(10, 5), UI.GlobalToLocal(30, 10)); Near(V(30, 10), UI.LocalToGlobal(10, 5));
+            Near(V(7, 8), UI.LocalToRoot(7, 8)); Near(V(7, 8), UI.RootToLocal(7, 8));
+            Near(V(960, 540), UI.WorldToScreenPos(0, 0, 0)); Near(V(1053.53f, 352.94f), UI.WorldToScreenPos(1, 0, 2));
+            Near(V(521.77f, 176.47f), UI.WorldToGRootLocal(1, 0, 2));
+            Near(V(100, 980), UI.FUIPosToScreenPos(100, 100)); Near(V(0, 10), UI.GRootLocalToWorld(100, 100));
+            Assert.Equal((1920, 1080), (UI.ScreenWidth(), UI.ScreenHeight()));
+        }
+        finally { r.x = 0; r.scaleX = r.scaleY = 1; Kill(rig); }
+    }
+
+    [Fact]
+    public void PickingOnTable()
+    {
+        var objs = new[] { Rig(), Box("Ground", V(0, -0.5f), V(10, 1, 10)), Box("Ring", V(0, 0.5f), Vector3.one) };
+        try
+        {
+            Vector2 c = V(960, 540), miss = Vector2.zero, p = FightManager.GetInstance().GetCamera().WorldToScreenPoint(V(3, 0, 2));
+            Near(V(0.6f, -0.8f), UI.AimAt(V(-3, 5, 4), c)); Near(Vector3.zero, UI.AimAt(Vector3.zero, miss));
+            Assert.Equal((100, 0, 0), (UI.DetectionWriteBall(c), UI.DetectionWriteBall(p), UI.DetectionWriteBall(miss)));
+            Near(V(3, 0.1f, 2), UI.TouchWorldPosToDesk(p));
+            Near(V(-1, -1, -1), UI.TouchWorldPosToDesk(c)); Near(V(-1, -1, -1), UI.TouchWorldPosToDesk(miss));
+        }
+        finally { Kill(objs); }
+    }
+
+    [Fact]
+    public void VectorHelpers()
+    {
+        Near(V(0.6f, 0.8f), UI.Vector2Normalized(V(3, 4)));
+        Assert.Equal((90f, 5f, -90f, 13f), (UI.V2SignedAngle(1, 0, 0, 1), UI.V2Magnitude(V(-3, 4)), UI.ArmAimEnger(V(0, -2)), UI.ToVector3Dis(3, 4, 12)));
+        Near(V(4, 5), UI.LimitingMove(5, 1, 1, 7, 9)); Near(V(2, 2), UI.LimitingMove(5, 1, 1, 2, 2));
+        Near(V(0, -1), UI.ArmaimTrimming(V(1, 0), 90));
+    }
+
+    [Fact]
+    public void AiAimAndNearestHole()
+    {
+        var cue = Go("TuiCue", typeof(SphereCollider), typeof(Rigidbody));
+        var obj = At(Go("TuiObj", typeof(SphereCollider)), V(0, 0, 3));
+        Vector3 side = V(6, 0, 3), line = V(0.5f, 0, 6), ghost = V(0, 0, 3) - V(0.5f, 0, 3).normalized;
+        var s = UI.AiAimOne(L(side), cue, obj, 10); // off the line: straight at the object ball
+        Assert.False(s.isGoal); Near(V(0, 3), s.aimDir); Near(V(0, 0, 3), s.aimPos);
+        s = UI.AiAimOne(L(side, line), cue, obj, 10);
+        Assert.True(s.isGoal); Near(ghost, s.aimPos); Near(V(ghost.x, ghost.z), s.aimDir);
+        Assert.False(UI.AiAimOne(L(line), cue, obj, 5).isGoal);
+        Near(V(0, 0, 5), UI.GetNearPos(obj, L(side, line, V(0, 0, 5)))); Near(Vector3.zero, UI.GetNearPos(obj, L()));
+        Kill(cue, obj);
+    }
+
+    [Fact]
+    public void PanelsCreateHideRelease()
+    {
+        Pkg("TuiPanel"); PM.AddPackage("TuiPanel");
+        var ui = UI.CreateUIToPanel("TuiPanel");
+        Assert.Same(GRoot.inst, ui.parent); Assert.IsType<GTextField>(ui.GetChild("title"));
+        Assert.Equal((1920f, 1080f, 5), (ui.width, ui.height, GameObject.Find("TuiPanel").layer));
+        UI.HidePanel("TuiPanel", false); Assert.False(ui.visible);
+        Assert.Same(ui, UI.CreateUIToPanel("TuiPanel")); Assert.True(ui.visible);
+        UI.HidePanel("TuiPanel", true);
+        Assert.True(ui.parent == null && GameObject.Find("TuiPanel") == null);
+        Assert.NotSame(ui, UI.CreateUIToPanel("TuiPanel"));
+        UI.HidePanel("TuiPanel", true); PM.RemovePackage("TuiPanel");
+    }
+
+    [Fact]
+    public void PackagesFromBundlesResourcesAndEditor()
+    {
+        var names = new[] { "TuiA", "TuiB", "TuiC", "TuiD", "TuiE" };
+        Pkg("TuiA"); Pkg("TuiB", false); Pkg("TuiC", false);
+        Put("Assets/Resources/FairyGUI/TuiD_fui.bytes", Desc("TuiD")); Put("Assets/Bundles/FUI/TuiE_fui.bytes", Desc("TuiE"));
+        PM.AddPackage("TuiA"); PM.AddPackage("TuiB", null); PM.AddPackageAsync("TuiC").Wait(); PM.AddPackage("TuiD", "res");
+        PM.AddPackage("TuiA", "res"); // added once: Resources has no TuiA, a reload would throw
+        Define.IsEditorMode = true;
+        try { PM.AddPackage("TuiE"); } finally { Define.IsEditorMode = false; }
+        foreach (var n in names) Assert.Equal(n, UIPackage.CreateObject(n, n).name);
+        Assert.NotNull(APP.ABResources.GetAssetBundle("tuia.ab"));
+        foreach (var n in names) PM.RemovePackage(n);
+        Assert.All(names, n => Assert.Null(UIPackage.GetByName(n)));
+        Assert.Null(APP.ABResources.GetAssetBundle("tuia_fui.ab") ?? APP.ABResources.GetAssetBundle("tuia.ab"));
+    }
+
+    [Fact]
+    public void LoadersFromBundlesAndBallRender()
+    {
+        Host.Boot();
+        Pkg("TuiLoad"); Put(SA + "tuiart.ab/ball.png"); Put(SA + "tuimodel.ab/Ball.prefab", "Animator"); PM.AddPackage("TuiLoad");
+        var ui = UI.CreateUIToPanel("TuiLoad");
+        var img = Assert.IsType<LoaderFromAB>(ui.GetChild("img")); var model = Assert.IsType<LoaderFromAB3D>(ui.GetChild("model"));
+        img.url = "TuiArt/ball";
+        Assert.Equal("ball", Assert.IsType<Texture2D>(img.texture.nativeTexture).name);
+        model.url = "TuiModel/Ball"; var m = model.wrapTarget.GetComponent<Animator>();
+        var graph = new GGraph { width = 64, height = 32 };
+        UI.RenderBowlingTexture(graph, img); var stage = GameObject.Find("RenderBowlingImage");
+        Assert.Equal((64, 32), (graph.texture.width, graph.texture.height));
+        Assert.Same(img.texture.nativeTexture, stage.transform.Find("Background_img").GetComponent<MeshRenderer>().material.mainTexture);
+        Kill(stage);
+        img.url = "TuiArt/none"; Assert.Null(img.texture);
+        img.url = "TuiArt/ball"; img.url = "ui://TuiLoad/x"; model.url = "";
+        Assert.True(img.texture == null && m == null);
+        UI.HidePanel("TuiLoad", true); PM.RemovePackage("TuiLoad");
+    }
+
+    [Fact]
+    public void ModelsInUIObjects()
+    {
+        Put(SA + "tuimodel.ab/Ball.prefab", "Animator");
+        GameObject holder = Go("TuiHolder"), node = At(Go("node"), V(5, 0)), bare = At(Go("TuiBare"), V(0, 3));
+        node.transform.SetParent(holder.transform);
+        holder.AddComponent<ReferenceCollector>().data.Add(new ReferenceCollectorData { key = "node", gameObject = node });
+        UI.CreateModelToUIObject(holder, "TuiModel/Ball", "node"); UI.CreateModelToUIObject(bare, "TuiModel/Ball", "node");
+        UI.CreateModelToUIObject(holder, "TuiModel/None", "node"); // missing model: nothing
+        var loose = Object.FindObjectsOfType<Animator>().Where(a => a.name == "Ball(Clone)" && a.transform.parent == null).ToArray();
+        var m = Assert.Single(node.transform.Cast<Transform>()).gameObject;
+        Near(V(5, 0), m.transform.position);
+        Near(Vector3.zero, Assert.Single(loose).transform.position);
+        UI.SetFUI3DObjectPosition(m, 1, 2, 3); UI.SetFUI3DObjectRotation(m, 0, 90, 0); UI.SetFUI3DObjectScale(m, 2, 2, 2); UI.SetFUI3DObjectScale(m, 2, 1, 3);
+        Near(V(1, 2, 3), m.transform.localPosition); Rot(V(0, 90, 0), m.transform); Near(V(4, 2, 6), m.transform.localScale);
+        var anim = m.GetComponent<Animator>();
+        UI.PlayUI3DObjectAnim(m, "run"); Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("run"));
+        UI.PlayUI3DObjectAnim(m, "jump", 0.5f);
+        Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("jump") && anim.GetCurrentAnimatorStateInfo(0).normalizedTime == 0.5f);
+        UI.RemoveModelFromUIObject(holder, "node");
+        Assert.True(node.transform.childCount == 0 && node != null && m == null);
+        Kill(holder, bare, loose[0]);
+    }
+
+    [Fact]
+    public void TweensAndLuaCallbacks()
+    {
+        Host.Boot();
+        APP.LuaState.DoString("function tui_done() print('tui_done') end");
+        GameObject rig = Rig(), go = Go("TuiTween");
+        int n = Host.Log.Count;
+        int Done() => Host.Log.Skip(n).Count(l => l == "tui_done");
+        UI.TweenToPosition(go, 5, 0.2f);
+        UI.TweenDORotate(go, 0, 90, 0, 0.2f, (int)Ease.Linear, "tui_done");
+        UI.TweenCameraDOPosition(V(1, 2, 3), V(0, 45, 0), 0.2f, "tui_done");
+        UI.TweenValue = 0;
+        var t = UI.TweenDOValue(10, 0.2f);
+        try
+        {
+            Host.Frames(5); Assert.InRange(go.transform.localPosition.z, 0.1f, 4.9f); Assert.Equal(0, Done());
+            Host.Frames(10);
+            Near(V(0, 0, 5), go.transform.localPosition); Rot(V(0, 90, 0), go.transform);
+            Near(V(1, 2, 3), rig.transform.position); Rot(V(0, 45, 0), rig.transform);
+            Assert.Equal((2, 0f), (Done(), UI.TweenValue));
+            t.Play(); Host.Frames(15);
+            Assert.Equal(10, UI.TweenValue, 3);
+            UI.TweenDORotate(go, 0, 0, 0, 0.02f, (int)Ease.Linear); // no callback name
+            Host.Frames(3); Rot(Vector3.zero, go.transform); Assert.Equal(2, Done());
+        }
+        finally { t.Kill(); Kill(rig, go); }
+    }
+
+    [Fact]
+    public void GListFpsAndRigidbody()
+    {
+        var gui = Host.Boot().GetComponent<DebugGUI>();
+        var on = typeof(DebugGUI).GetField("showFps", BindingFlags.NonPublic | BindingFlags.Instance); // OnGUI draws while on
+        UI.ShowFps(); Assert.True((bool)on.GetValue(gui));
+        UI.HideFps(); Assert.False((bool)on.GetValue(gui));
+        var list = new GList { layout = ListLayoutType.SingleRow, columnGap = 10, lineGap = 30 };
+        Assert.Equal(-1, UI.GetFirstChildInGList(list));
+        for (int i = 0; i < 3; i++) list.AddChild(new GObject { width = 90 });
+        list.scrollPane.posX = 250; Assert.Equal(3, UI.GetFirstChildInGList(list));
+        list.layout = ListLayoutType.SingleColumn; Assert.Equal(2, UI.GetFirstChildInGList(list));
+        GameObject body = Go("TuiBody", typeof(Rigidbody)), bare = Go("TuiBare");
+        UI.RigidbodyAddForce(body, 100, 0, 0); UI.RigidbodyAddForce(bare, 100, 0, 0);
+        Assert.Equal((2f, -1f), ((float)System.Math.Round(UI.GetVelocityMagnitude(body), 3), UI.GetVelocityMagnitude(bare)));
+        Kill(body, bare);
+    }
+
+    [Fact]
+    public void AssetManagerReplacesAndMisses()
+    {
+        var am = AssetManager.GetInstance();
+        var b = Host.Prefab("tuiprefabs.ab", "TuiB");
+        am.AddPrefab("tui", Host.Prefab("tuiprefabs.ab", "TuiA")); am.AddPrefab("tui", b);
+        Assert.Same(b, am.GetPrefab("tui")); Assert.Null(am.GetPrefab("tui_none"));
+    }
+
+    [Fact]
+    public void QiuTestImpulsePerPress()
+    {
+        var q = Go("TuiQiu", typeof(Rigidbody), typeof(QiuTest)).GetComponent<QiuTest>();
+        var rb = q.rigidbody = q.GetComponent<Rigidbody>();
+        Host.Frames(1);
+        Input.SetMouseButton(0, true); Host.Frames(1);
+        Vector3 v = rb.velocity;
+        Assert.InRange(v.magnitude, 9.99f, 19.01f);
+        Assert.True(v.y == 0 && v.x >= 0 && v.z >= 0);
+        Host.Frames(3); Assert.Equal(v, rb.velocity); // held: no second impulse
+        Input.SetMouseButton(0, false); Host.Frames(1);
+        Input.SetMouseButton(0, true); Host.Frames(1);
+        Assert.NotEqual(v, rb.velocity);
+        Input.SetMouseButton(0, false); Host.Frames(1);
+        Kill(q.gameObject);
+    }
+}
