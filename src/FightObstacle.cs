@@ -122,6 +122,7 @@ public class FightObstacle : System.IDisposable
             APP.ABResources.LoadBundle(AssetBundleHelper.StringToAB(StringHelper.GetSplitAB(taril)));
             GameObject TarilObj = GameObjectHelper.GetObjectInABPaths(StringHelper.GetSplitAB(taril), StringHelper.StringToSplit(taril));
             parent = GameObject.Instantiate(TarilObj).transform;
+            parent.name = name;
 
             parent.parent = effects.transform;
 

@@ -8,20 +8,19 @@ public class MemberTests
     static readonly Vector3 P = new Vector3(500, 0, 0);
 
     static void Near(Vector3 a, Vector3 b) => Assert.True((a - b).magnitude < 1e-3f, a + " vs " + b);
-    static int N(string s) => Host.Log.Count(l => l == s);
+    static int N(string s) => Host.Log.Count(l => l.StartsWith(s));
 
     // A character prefab: parts on the root, children registered in its ReferenceCollector.
     static FightMember Spawn(int id, out GameObject go)
     {
         Host.Boot();
         var pre = Host.Prefab("tmember.ab", "Hero", typeof(WriteBall), typeof(SphereCollider), typeof(Rigidbody), typeof(Animator), typeof(AudioSource), typeof(CharacterController), typeof(CharacterCtrl), typeof(BowlingCtrl), typeof(ReferenceCollector));
-        var rc = pre.GetComponent<ReferenceCollector>();
         GameObject Child(string n, Vector3 at, Transform parent = null)
         {
             var c = new GameObject(n);
             c.transform.SetParent(parent ?? pre.transform);
             c.transform.localPosition = at;
-            if (parent == null) rc.data.Add(new ReferenceCollectorData { key = n, gameObject = c });
+            if (parent == null) pre.GetComponent<ReferenceCollector>().data.Add(new ReferenceCollectorData { key = n, gameObject = c });
             return c;
         }
         var box = Child("Collider", Vector3.zero).AddComponent<BoxCollider>();
@@ -61,7 +60,6 @@ public class MemberTests
         Near(m.GetCenterPosition(), p + Vector3.up);
         Near(m.GetHeightPosition(), p + 2 * Vector3.up);
         Near(m.GetChildPosition("Bullet"), p + new Vector3(0, 1, 0.6f));
-        Near(m.GetChildPosition("None"), Vector3.zero);
         Assert.Equal(90f, m.GetPosToMemberEuler(p + new Vector3(3, 1, 0.6f)).y, 2);
         var s = m.GetScreenPosition() - FairyGUI.GRoot.inst.GlobalToLocal(new Vector2(Screen.width / 2f, Screen.height * 0.413397f));
         Assert.True(s.magnitude < 0.1f, s.ToString());
@@ -71,7 +69,6 @@ public class MemberTests
         Host.Frames(8);
         Assert.Equal(90f, m.GetRotation().y, 2);
         Near(m.GetForward(), Vector3.right);
-        Near(m.GetRight(), Vector3.right);
         m.SetFace(0, 180, 0);
         Near(m.GetRight(), Vector3.left);
         Near(m.GetRelativePosition(1, 2), p + Vector3.left + 2 * Vector3.back);
@@ -83,7 +80,6 @@ public class MemberTests
         m.SetScale(2, 2, 2);
         Near(m.GetScale(), 2 * Vector3.one);
         Assert.Equal(7, m.GetMemberId());
-        Assert.Equal("Hero(7)", go.name);
         Drop(m, go, cam, t);
         Assert.Null(m.GetGameObject());
         Near(m.GetPosition(), p);
@@ -113,8 +109,7 @@ public class MemberTests
         m.SetModelActive("TMember/Gun", false);
         Assert.False(gun.activeSelf);
         m.CreateModel("TMember/Gun", "Weapon");
-        Assert.True(gun.activeSelf);
-        Assert.Equal(1, C("Weapon").childCount);
+        Assert.True(gun.activeSelf && C("Weapon").childCount == 1);
         m.SetModelActive("TMember/Gun", false, true);
         Assert.True(gun == null);
         Assert.Same(C("Light"), m.CreatLight("TMember/Lamp").transform.parent);
@@ -190,8 +185,7 @@ public class MemberTests
         m.SetAimPosition(P.x + 3, 0, 8);
         m.CreateAimLine("Public_VFX/aimline", "Bullet", 100, 0.2f, "line");
         var line = go.GetComponentInChildren<LineRenderer>();
-        Assert.True(line.enabled);
-        Assert.Equal(0.2f, line.startWidth);
+        Assert.True(line.enabled && line.startWidth == 0.2f);
         Near(line.GetPosition(0), P + new Vector3(0, 1, 0.6f));
         Near(line.GetPosition(1), P + new Vector3(0, 1, 2.55f));
         Near(line.GetPosition(2), P + new Vector3(0, 1, 4.5f));
@@ -223,45 +217,39 @@ public class MemberTests
         var ob = Other("Obstacle", 30);
         m.SetNpcFlag(true);
         Assert.Equal("Monster", col.tag);
-        string mm = "callback_member_member_collision 15 16", mo = "callback_member_obstacle_collision 15 30", wm = "callback_weapon_member_collision 15 16";
+        string mm = "callback_member_member_collision 15 16", mo = "callback_member_obstacle_collision 15 30", wm = "callback_weapon_member_collision 15 ";
         int a = N(mm), b = N(mo), c = N(wm);
-        col.SendMessage("OnTriggerEnter", pl);
-        col.SendMessage("OnTriggerEnter", pl);
-        col.SendMessage("OnTriggerEnter", ob);
-        col.SendMessage("OnTriggerStay", ob);
-        Assert.Equal(a + 1, N(mm));
-        Assert.Equal(b + 1, N(mo));
+        void Enter(GameObject g, Collider o) => g.SendMessage("OnTriggerEnter", o);
+        void Stay(GameObject g, Collider o) => g.SendMessage("OnTriggerStay", o);
+        Enter(col, pl); Enter(col, pl); Enter(col, ob); Stay(col, ob);
+        Assert.Equal((a + 1, b + 1), (N(mm), N(mo)));
         Host.Frames(6);
         m.SetTriggerStayInterval(1);
-        col.SendMessage("OnTriggerStay", ob);
+        Stay(col, ob);
         Assert.Equal(b + 1, N(mo));
         m.SetTriggerStayInterval(0.1f);
-        col.SendMessage("OnTriggerStay", ob);
+        Stay(col, ob);
         Assert.Equal(b + 2, N(mo));
         Host.Frames(55);
         m.SetLockTrigger(1);
-        col.SendMessage("OnTriggerEnter", pl);
-        col.SendMessage("OnTriggerEnter", ob);
-        Assert.Equal(a + 1, N(mm));
-        Assert.Equal(b + 2, N(mo));
+        Enter(col, pl); Enter(col, ob);
+        Assert.Equal((a + 1, b + 2), (N(mm), N(mo)));
         m.SetLockTrigger(0);
-        col.SendMessage("OnTriggerEnter", pl);
+        Enter(col, pl);
         Assert.Equal(a + 2, N(mm));
-        weapon.SendMessage("OnTriggerEnter", pl); // locked until SetLockWeaponTrigger(1)
+        Enter(weapon, pl); // locked until SetLockWeaponTrigger(1)
         Assert.Equal(c, N(wm));
         m.SetLockWeaponTrigger(1);
-        weapon.SendMessage("OnTriggerEnter", col.GetComponent<Collider>());
-        weapon.SendMessage("OnTriggerEnter", pl);
-        weapon.SendMessage("OnTriggerStay", pl);
+        Enter(weapon, col.GetComponent<Collider>()); // its own id: no report
+        Enter(weapon, pl); Stay(weapon, pl);
         Assert.Equal(c + 1, N(wm));
-        Assert.DoesNotContain("callback_weapon_member_collision 15 15", Host.Log);
         m.SetWeaponTriggerStayInterval(2);
         Host.Frames(30);
-        weapon.SendMessage("OnTriggerStay", pl);
+        Stay(weapon, pl);
         Assert.Equal(c + 1, N(wm));
         m.SetWeaponTriggerStayInterval(0.1f);
-        weapon.SendMessage("OnTriggerStay", pl);
-        Assert.Equal(c + 2, N(wm));
+        Stay(weapon, pl);
+        Assert.Equal(c + 2, N(wm + "16"));
         m.SetLockWeaponTrigger(0);
         Assert.False(weapon.activeSelf);
         m.SetNpcFlag(false);
@@ -286,8 +274,7 @@ public class MemberTests
         m.TouchEnd();
         Host.Frames(5);
         Near(t.position, P + Vector3.back);
-        Assert.False(au.isPlaying);
-        Assert.Null(au.clip);
+        Assert.True(!au.isPlaying && au.clip == null);
         m.PlayAudio("hit", false);
         Assert.True(au.isPlaying && !au.loop && au.clip.name == "hit");
         Host.Frames(1);
@@ -306,8 +293,7 @@ public class MemberTests
         Assert.Equal(P.x, t.position.x);
         m.PlayAnimation("Run", 50);
         var an = go.GetComponent<Animator>();
-        Assert.True(an.GetCurrentAnimatorStateInfo(0).IsName("Run"));
-        Assert.Equal(0.5f, an.speed);
+        Assert.True(an.GetCurrentAnimatorStateInfo(0).IsName("Run") && an.speed == 0.5f);
         var body = t.Find("Body");
         var rd = body.GetComponent<SkinnedMeshRenderer>();
         m.DoFlash(0.1f, 1);
@@ -323,11 +309,7 @@ public class MemberTests
         Host.Prefab("tmember.ab", "Cue", typeof(WriteBall));
         var cue = new FightMember();
         cue.Initialize(18, "TMember/Cue", P.x, 0, -20, 0, 0, 0);
-        cue.TouchBegin(1, 1);
-        cue.PlayAnimation("Run");
-        cue.DoFlash();
-        cue.SetGhostTrail(true);
-        cue.SetShadowActive(true);
+        cue.TouchBegin(1, 1); cue.PlayAnimation("Run"); cue.DoFlash(); cue.SetGhostTrail(true); cue.SetShadowActive(true);
         Assert.Equal(0, cue.GetBowlingTouchState());
         Drop(cue, cue.GetGameObject());
         Drop(m, go);

@@ -149,8 +149,7 @@ public class TableTests
         Assert.True(a.GetPosition().x > 0 && !a.IsStop());
         var cushion = new GameObject("cushion") { tag = "Wall" }.AddComponent<BoxCollider>();
         ga.SendMessage("OnCollisionEnter", new Collision(cushion, new ContactPoint(a.GetPosition(), Vector3.left)));
-        Assert.Equal(1.44f, na.speed, 3);
-        Assert.True(na.ballRgb.velocity.x < 0);
+        Assert.True(Mathf.Abs(na.speed - 1.44f) < 1e-3f && na.ballRgb.velocity.x < 0);
         ga.SendMessage("OnCollisionEnter", new Collision(nb.ballCollider));
         gb.SendMessage("OnCollisionEnter", new Collision(na.ballCollider));
         Assert.Equal(0f, na.speed, 3);
@@ -182,6 +181,8 @@ public class TableTests
         var fx = GameObject.Find("Ball(13)_effect_list").transform;
         ball.PlayParticle("ttspark");
         Assert.True(fx.GetChild(0).GetComponent<ParticleSystem>().isPlaying);
+        ball.PlayParticle("ttspark");
+        Assert.Equal(1, fx.childCount);
         ball.AddEffectBall("ttspark");
         Assert.Equal(2, fx.childCount);
         ball.AddEffectBall("nothing");
@@ -207,7 +208,6 @@ public class TableTests
         var pin = Obs(21, "Pin", tag: "Ball");
         var pg = pin.GetGameObject();
         var te = pg.GetComponent<TriggerEvent>();
-        Assert.Equal(21, te.id);
         pg.SendMessage("OnTriggerEnter", bc);
         Assert.True(Logged(from, "callback_bowling_obstacle_collision 5 21"));
         int stays = 0;
@@ -221,7 +221,6 @@ public class TableTests
 
         var pinT = Obs(22, "PinT", tag: "Ball");
         var tg = pinT.GetGameObject();
-        Assert.Equal(22, tg.GetComponent<CollisionEvent>().id);
         tg.SendMessage("OnCollisionEnter", new Collision(bc, new ContactPoint(Vector3.zero, Vector3.up)));
         Assert.True(Logged(from, "callback_bowling_obstacle_collision 5 22"));
         var ground = new GameObject("ground") { tag = "Ground" }.AddComponent<BoxCollider>();

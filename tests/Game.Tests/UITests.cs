@@ -13,7 +13,7 @@ public class UITests
     static UIPackageManager PM => UIPackageManager.GetInstance();
     static string SA => Application.streamingAssetsPath + "/";
     static void Put(string path, string text = "") { Directory.CreateDirectory(Path.GetDirectoryName(path)); File.WriteAllText(path, text); }
-    static string Desc(string t) => t + "\n" + t + " title:GTextField@0,0,100,20 img:GLoader@0,0,64,64 model:GLoader3D@0,0,100,100";
+    static string Desc(string t) => t + "\n" + t + " title:GTextField img:GLoader model:GLoader3D";
     static void Pkg(string t, bool res = true) { Put(SA + t.ToLower() + "_fui.ab/" + t.ToLower() + "_fui.bytes", Desc(t)); if (res) Directory.CreateDirectory(SA + t.ToLower() + ".ab"); }
     static GameObject Go(string name, params System.Type[] cs) { var g = new GameObject(name) { tag = name }; foreach (var c in cs) g.AddComponent(c); return g; }
     static GameObject At(GameObject g, Vector3 pos) { g.transform.position = pos; return g; }
@@ -22,7 +22,7 @@ public class UITests
     static GameObject Box(string tag, Vector3 pos, Vector3 size) { var g = At(Go(tag, typeof(BoxCollider)), pos); g.transform.localScale = size; return g; }
     static void Kill(params Object[] os) { foreach (var o in os) Object.Destroy(o); }
     static void Near(Vector3 e, Vector3 a) => Assert.True((e - a).magnitude < 0.01f, $"{e} {a}");
-    static void Rot(Vector3 e, Transform t) => Assert.True(Mathf.Abs(Quaternion.Dot(Quaternion.Euler(e), t.rotation)) > 0.99999f, $"{e} {t.eulerAngles}");
+    static void Rot(Vector3 e, Transform t) => Assert.True(Quaternion.Euler(e) == t.rotation, $"{e} {t.eulerAngles}");
     static Vector3 V(float x, float y, float z = 0) => new Vector3(x, y, z);
     static List<Vector3> L(params Vector3[] v) => v.ToList();
 
@@ -31,7 +31,7 @@ public class UITests
     {
         var rig = Rig();
         var r = GRoot.inst;
-        r.x = 10; r.scaleX = r.scaleY = 2; // root moved and scaled
+        r.x = 10; r.scaleX = r.scaleY = 2;
         try
         {
             Near(V(10, 5), UI.GlobalToLocal(30, 10)); Near(V(30, 10), UI.LocalToGlobal(10, 5));
@@ -48,15 +48,12 @@ public class UITests
     public void PickingOnTable()
     {
         var objs = new[] { Rig(), Box("Ground", V(0, -0.5f), V(10, 1, 10)), Box("Ring", V(0, 0.5f), Vector3.one) };
-        try
-        {
-            Vector2 c = V(960, 540), miss = Vector2.zero, p = FightManager.GetInstance().GetCamera().WorldToScreenPoint(V(3, 0, 2));
-            Near(V(0.6f, -0.8f), UI.AimAt(V(-3, 5, 4), c)); Near(Vector3.zero, UI.AimAt(Vector3.zero, miss));
-            Assert.Equal((100, 0, 0), (UI.DetectionWriteBall(c), UI.DetectionWriteBall(p), UI.DetectionWriteBall(miss)));
-            Near(V(3, 0.1f, 2), UI.TouchWorldPosToDesk(p));
-            Near(V(-1, -1, -1), UI.TouchWorldPosToDesk(c)); Near(V(-1, -1, -1), UI.TouchWorldPosToDesk(miss));
-        }
-        finally { Kill(objs); }
+        Vector2 c = V(960, 540), miss = Vector2.zero, p = FightManager.GetInstance().GetCamera().WorldToScreenPoint(V(3, 0, 2));
+        Near(V(0.6f, -0.8f), UI.AimAt(V(-3, 5, 4), c)); Near(Vector3.zero, UI.AimAt(Vector3.zero, miss));
+        Assert.Equal((100, 0, 0), (UI.DetectionWriteBall(c), UI.DetectionWriteBall(p), UI.DetectionWriteBall(miss)));
+        Near(V(3, 0.1f, 2), UI.TouchWorldPosToDesk(p));
+        Near(V(-1, -1, -1), UI.TouchWorldPosToDesk(c)); Near(V(-1, -1, -1), UI.TouchWorldPosToDesk(miss));
+        Kill(objs);
     }
 
     [Fact]
@@ -69,7 +66,7 @@ public class UITests
     }
 
     [Fact]
-    public void AiAimAndNearestHole()
+    public void AiAim()
     {
         var cue = Go("TuiCue", typeof(SphereCollider), typeof(Rigidbody));
         var obj = At(Go("TuiObj", typeof(SphereCollider)), V(0, 0, 3));
@@ -84,24 +81,25 @@ public class UITests
     }
 
     [Fact]
-    public void PanelsCreateHideRelease()
+    public void Panels()
     {
-        Pkg("TuiPanel"); PM.AddPackage("TuiPanel");
-        var ui = UI.CreateUIToPanel("TuiPanel");
+        const string P = "TuiPanel";
+        Pkg(P); PM.AddPackage(P);
+        var ui = UI.CreateUIToPanel(P);
         Assert.Same(GRoot.inst, ui.parent); Assert.IsType<GTextField>(ui.GetChild("title"));
-        Assert.Equal((1920f, 1080f, 5), (ui.width, ui.height, GameObject.Find("TuiPanel").layer));
-        UI.HidePanel("TuiPanel", false); Assert.False(ui.visible);
-        Assert.Same(ui, UI.CreateUIToPanel("TuiPanel")); Assert.True(ui.visible);
-        UI.HidePanel("TuiPanel", true);
-        Assert.True(ui.parent == null && GameObject.Find("TuiPanel") == null);
-        Assert.NotSame(ui, UI.CreateUIToPanel("TuiPanel"));
-        UI.HidePanel("TuiPanel", true); PM.RemovePackage("TuiPanel");
+        Assert.Equal((1920f, 1080f, 5), (ui.width, ui.height, GameObject.Find(P).layer));
+        UI.HidePanel(P, false); Assert.False(ui.visible);
+        Assert.Same(ui, UI.CreateUIToPanel(P)); Assert.True(ui.visible);
+        UI.HidePanel(P, true);
+        Assert.True(ui.parent == null && GameObject.Find(P) == null);
+        Assert.NotSame(ui, UI.CreateUIToPanel(P));
+        UI.HidePanel(P, true); PM.RemovePackage(P);
     }
 
     [Fact]
-    public void PackagesFromBundlesResourcesAndEditor()
+    public void PackageSources()
     {
-        var names = new[] { "TuiA", "TuiB", "TuiC", "TuiD", "TuiE" };
+        var names = "TuiA TuiB TuiC TuiD TuiE".Split(' ');
         Pkg("TuiA"); Pkg("TuiB", false); Pkg("TuiC", false);
         Put("Assets/Resources/FairyGUI/TuiD_fui.bytes", Desc("TuiD")); Put("Assets/Bundles/FUI/TuiE_fui.bytes", Desc("TuiE"));
         PM.AddPackage("TuiA"); PM.AddPackage("TuiB", null); PM.AddPackageAsync("TuiC").Wait(); PM.AddPackage("TuiD", "res");
@@ -116,12 +114,11 @@ public class UITests
     }
 
     [Fact]
-    public void LoadersFromBundlesAndBallRender()
+    public void LoadersAndBallRender()
     {
-        Host.Boot();
+        Host.Boot(); // GameInit sets the loader extensions
         Pkg("TuiLoad"); Put(SA + "tuiart.ab/ball.png"); Put(SA + "tuimodel.ab/Ball.prefab", "Animator"); PM.AddPackage("TuiLoad");
-        var ui = UI.CreateUIToPanel("TuiLoad");
-        var img = Assert.IsType<LoaderFromAB>(ui.GetChild("img")); var model = Assert.IsType<LoaderFromAB3D>(ui.GetChild("model"));
+        var ui = UI.CreateUIToPanel("TuiLoad"); var img = Assert.IsType<LoaderFromAB>(ui.GetChild("img")); var model = Assert.IsType<LoaderFromAB3D>(ui.GetChild("model"));
         img.url = "TuiArt/ball";
         Assert.Equal("ball", Assert.IsType<Texture2D>(img.texture.nativeTexture).name);
         model.url = "TuiModel/Ball"; var m = model.wrapTarget.GetComponent<Animator>();
@@ -143,25 +140,23 @@ public class UITests
         GameObject holder = Go("TuiHolder"), node = At(Go("node"), V(5, 0)), bare = At(Go("TuiBare"), V(0, 3));
         node.transform.SetParent(holder.transform);
         holder.AddComponent<ReferenceCollector>().data.Add(new ReferenceCollectorData { key = "node", gameObject = node });
-        UI.CreateModelToUIObject(holder, "TuiModel/Ball", "node"); UI.CreateModelToUIObject(bare, "TuiModel/Ball", "node");
-        UI.CreateModelToUIObject(holder, "TuiModel/None", "node"); // missing model: nothing
-        var loose = Object.FindObjectsOfType<Animator>().Where(a => a.name == "Ball(Clone)" && a.transform.parent == null).ToArray();
+        UI.CreateModelToUIObject(bare, "TuiModel/Ball", "node"); // no collector: at the scene root
+        var loose = GameObject.Find("Ball(Clone)");
+        UI.CreateModelToUIObject(holder, "TuiModel/Ball", "node");
+        UI.CreateModelToUIObject(holder, "TuiModel/None", "node");
         var m = Assert.Single(node.transform.Cast<Transform>()).gameObject;
-        Near(V(5, 0), m.transform.position);
-        Near(Vector3.zero, Assert.Single(loose).transform.position);
+        Assert.True(loose.transform.parent == null && loose.transform.position == Vector3.zero && m.transform.position == V(5, 0));
         UI.SetFUI3DObjectPosition(m, 1, 2, 3); UI.SetFUI3DObjectRotation(m, 0, 90, 0); UI.SetFUI3DObjectScale(m, 2, 2, 2); UI.SetFUI3DObjectScale(m, 2, 1, 3);
         Near(V(1, 2, 3), m.transform.localPosition); Rot(V(0, 90, 0), m.transform); Near(V(4, 2, 6), m.transform.localScale);
-        var anim = m.GetComponent<Animator>();
-        UI.PlayUI3DObjectAnim(m, "run"); Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("run"));
-        UI.PlayUI3DObjectAnim(m, "jump", 0.5f);
-        Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("jump") && anim.GetCurrentAnimatorStateInfo(0).normalizedTime == 0.5f);
+        var anim = m.GetComponent<Animator>(); UI.PlayUI3DObjectAnim(m, "run"); Assert.True(anim.GetCurrentAnimatorStateInfo(0).IsName("run"));
+        UI.PlayUI3DObjectAnim(m, "jump", 0.5f); Assert.Equal(0.5f, anim.GetCurrentAnimatorStateInfo(0).normalizedTime);
         UI.RemoveModelFromUIObject(holder, "node");
         Assert.True(node.transform.childCount == 0 && node != null && m == null);
-        Kill(holder, bare, loose[0]);
+        Kill(holder, bare, loose);
     }
 
     [Fact]
-    public void TweensAndLuaCallbacks()
+    public void Tweens()
     {
         Host.Boot();
         APP.LuaState.DoString("function tui_done() print('tui_done') end");
@@ -173,26 +168,23 @@ public class UITests
         UI.TweenCameraDOPosition(V(1, 2, 3), V(0, 45, 0), 0.2f, "tui_done");
         UI.TweenValue = 0;
         var t = UI.TweenDOValue(10, 0.2f);
-        try
-        {
-            Host.Frames(5); Assert.InRange(go.transform.localPosition.z, 0.1f, 4.9f); Assert.Equal(0, Done());
-            Host.Frames(10);
-            Near(V(0, 0, 5), go.transform.localPosition); Rot(V(0, 90, 0), go.transform);
-            Near(V(1, 2, 3), rig.transform.position); Rot(V(0, 45, 0), rig.transform);
-            Assert.Equal((2, 0f), (Done(), UI.TweenValue));
-            t.Play(); Host.Frames(15);
-            Assert.Equal(10, UI.TweenValue, 3);
-            UI.TweenDORotate(go, 0, 0, 0, 0.02f, (int)Ease.Linear); // no callback name
-            Host.Frames(3); Rot(Vector3.zero, go.transform); Assert.Equal(2, Done());
-        }
-        finally { t.Kill(); Kill(rig, go); }
+        Host.Frames(5); Assert.InRange(go.transform.localPosition.z, 0.1f, 4.9f); Assert.Equal(0, Done());
+        Host.Frames(10);
+        Near(V(0, 0, 5), go.transform.localPosition); Rot(V(0, 90, 0), go.transform);
+        Near(V(1, 2, 3), rig.transform.position); Rot(V(0, 45, 0), rig.transform);
+        Assert.Equal((2, 0f), (Done(), UI.TweenValue));
+        t.Play(); Host.Frames(15);
+        Assert.Equal(10, UI.TweenValue, 3);
+        UI.TweenDORotate(go, 0, 0, 0, 0.02f, (int)Ease.Linear); // no callback name
+        Host.Frames(3); Rot(Vector3.zero, go.transform); Assert.Equal(2, Done());
+        t.Kill(); Kill(rig, go);
     }
 
     [Fact]
-    public void GListFpsAndRigidbody()
+    public void GListFpsBody()
     {
         var gui = Host.Boot().GetComponent<DebugGUI>();
-        var on = typeof(DebugGUI).GetField("showFps", BindingFlags.NonPublic | BindingFlags.Instance); // OnGUI draws while on
+        var on = typeof(DebugGUI).GetField("showFps", BindingFlags.NonPublic | BindingFlags.Instance);
         UI.ShowFps(); Assert.True((bool)on.GetValue(gui));
         UI.HideFps(); Assert.False((bool)on.GetValue(gui));
         var list = new GList { layout = ListLayoutType.SingleRow, columnGap = 10, lineGap = 30 };
@@ -201,13 +193,13 @@ public class UITests
         list.scrollPane.posX = 250; Assert.Equal(3, UI.GetFirstChildInGList(list));
         list.layout = ListLayoutType.SingleColumn; Assert.Equal(2, UI.GetFirstChildInGList(list));
         GameObject body = Go("TuiBody", typeof(Rigidbody)), bare = Go("TuiBare");
-        UI.RigidbodyAddForce(body, 100, 0, 0); UI.RigidbodyAddForce(bare, 100, 0, 0);
-        Assert.Equal((2f, -1f), ((float)System.Math.Round(UI.GetVelocityMagnitude(body), 3), UI.GetVelocityMagnitude(bare)));
+        UI.RigidbodyAddForce(body, 50, 0, 0); // 50 * 0.02 s
+        Assert.Equal((1f, -1f), (UI.GetVelocityMagnitude(body), UI.GetVelocityMagnitude(bare)));
         Kill(body, bare);
     }
 
     [Fact]
-    public void AssetManagerReplacesAndMisses()
+    public void AssetManagerCache()
     {
         var am = AssetManager.GetInstance();
         var b = Host.Prefab("tuiprefabs.ab", "TuiB");
@@ -216,15 +208,14 @@ public class UITests
     }
 
     [Fact]
-    public void QiuTestImpulsePerPress()
+    public void QiuTestImpulse()
     {
         var q = Go("TuiQiu", typeof(Rigidbody), typeof(QiuTest)).GetComponent<QiuTest>();
         var rb = q.rigidbody = q.GetComponent<Rigidbody>();
         Host.Frames(1);
         Input.SetMouseButton(0, true); Host.Frames(1);
         Vector3 v = rb.velocity;
-        Assert.InRange(v.magnitude, 9.99f, 19.01f);
-        Assert.True(v.y == 0 && v.x >= 0 && v.z >= 0);
+        Assert.InRange(v.magnitude, 9.99f, 19.01f); Assert.True(v.y == 0 && v.x >= 0 && v.z >= 0);
         Host.Frames(3); Assert.Equal(v, rb.velocity); // held: no second impulse
         Input.SetMouseButton(0, false); Host.Frames(1);
         Input.SetMouseButton(0, true); Host.Frames(1);
