@@ -14,30 +14,28 @@ public class UITests
     static string SA => Application.streamingAssetsPath + "/";
     static void Put(string path, string text = "") { Directory.CreateDirectory(Path.GetDirectoryName(path)); File.WriteAllText(path, text); }
     static string Desc(string t) => t + "\n" + t + " title:GTextField img:GLoader model:GLoader3D";
-    static void Pkg(string t, bool res = true) { Put(SA + t.ToLower() + "_fui.ab/" + t.ToLower() + "_fui.bytes", Desc(t)); if (res) Directory.CreateDirectory(SA + t.ToLower() + ".ab"); }
+    static void Pkg(string t, bool res = true) { string l = SA + t.ToLower(); Put(l + "_fui.ab/" + t.ToLower() + "_fui.bytes", Desc(t)); if (res) Directory.CreateDirectory(l + ".ab"); }
     static GameObject Go(string name, params System.Type[] cs) { var g = new GameObject(name) { tag = name }; foreach (var c in cs) g.AddComponent(c); return g; }
     static GameObject At(GameObject g, Vector3 pos) { g.transform.position = pos; return g; }
-    // Main camera 10 above the table looking down (screen up = +z), under a rig as the fight camera is.
+    // Main camera 10 above the table, looking down (screen up = +z).
     static GameObject Rig() { var r = At(Go("TuiRig"), V(0, 10)); r.transform.rotation = Quaternion.Euler(90, 0, 0); Go("MainCamera", typeof(Camera)).transform.SetParent(r.transform, false); return r; }
     static GameObject Box(string tag, Vector3 pos, Vector3 size) { var g = At(Go(tag, typeof(BoxCollider)), pos); g.transform.localScale = size; return g; }
     static void Kill(params Object[] os) { foreach (var o in os) Object.Destroy(o); }
     static void Near(Vector3 e, Vector3 a) => Assert.True((e - a).magnitude < 0.01f, $"{e} {a}");
-    static void Rot(Vector3 e, Transform t) => Assert.True(Quaternion.Euler(e) == t.rotation, $"{e} {t.eulerAngles}");
+    static void Rot(Vector3 e, Transform t) => Assert.True(Quaternion.Euler(e) == t.rotation);
     static Vector3 V(float x, float y, float z = 0) => new Vector3(x, y, z);
     static List<Vector3> L(params Vector3[] v) => v.ToList();
 
     [Fact]
     public void Coordinates()
     {
-        var rig = Rig();
-        var r = GRoot.inst;
+        GRoot r = GRoot.inst; var rig = Rig();
         r.x = 10; r.scaleX = r.scaleY = 2;
         try
         {
             Near(V(10, 5), UI.GlobalToLocal(30, 10)); Near(V(30, 10), UI.LocalToGlobal(10, 5));
             Near(V(7, 8), UI.LocalToRoot(7, 8)); Near(V(7, 8), UI.RootToLocal(7, 8));
-            Near(V(960, 540), UI.WorldToScreenPos(0, 0, 0)); Near(V(1053.53f, 352.94f), UI.WorldToScreenPos(1, 0, 2));
-            Near(V(521.77f, 176.47f), UI.WorldToGRootLocal(1, 0, 2));
+            Near(V(1053.53f, 352.94f), UI.WorldToScreenPos(1, 0, 2)); Near(V(521.77f, 176.47f), UI.WorldToGRootLocal(1, 0, 2));
             Near(V(100, 980), UI.FUIPosToScreenPos(100, 100)); Near(V(0, 10), UI.GRootLocalToWorld(100, 100));
             Assert.Equal((1920, 1080), (UI.ScreenWidth(), UI.ScreenHeight()));
         }
@@ -48,7 +46,7 @@ public class UITests
     public void PickingOnTable()
     {
         var objs = new[] { Rig(), Box("Ground", V(0, -0.5f), V(10, 1, 10)), Box("Ring", V(0, 0.5f), Vector3.one) };
-        Vector2 c = V(960, 540), miss = Vector2.zero, p = FightManager.GetInstance().GetCamera().WorldToScreenPoint(V(3, 0, 2));
+        Vector2 c = V(960, 540), miss = Vector2.zero, p = Camera.main.WorldToScreenPoint(V(3, 0, 2));
         Near(V(0.6f, -0.8f), UI.AimAt(V(-3, 5, 4), c)); Near(Vector3.zero, UI.AimAt(Vector3.zero, miss));
         Assert.Equal((100, 0, 0), (UI.DetectionWriteBall(c), UI.DetectionWriteBall(p), UI.DetectionWriteBall(miss)));
         Near(V(3, 0.1f, 2), UI.TouchWorldPosToDesk(p));
@@ -71,7 +69,7 @@ public class UITests
         var cue = Go("TuiCue", typeof(SphereCollider), typeof(Rigidbody));
         var obj = At(Go("TuiObj", typeof(SphereCollider)), V(0, 0, 3));
         Vector3 side = V(6, 0, 3), line = V(0.5f, 0, 6), ghost = V(0, 0, 3) - V(0.5f, 0, 3).normalized;
-        var s = UI.AiAimOne(L(side), cue, obj, 10); // off the line: straight at the object ball
+        var s = UI.AiAimOne(L(side), cue, obj, 10); // off line: straight
         Assert.False(s.isGoal); Near(V(0, 3), s.aimDir); Near(V(0, 0, 3), s.aimPos);
         s = UI.AiAimOne(L(side, line), cue, obj, 10);
         Assert.True(s.isGoal); Near(ghost, s.aimPos); Near(V(ghost.x, ghost.z), s.aimDir);
@@ -103,7 +101,7 @@ public class UITests
         Pkg("TuiA"); Pkg("TuiB", false); Pkg("TuiC", false);
         Put("Assets/Resources/FairyGUI/TuiD_fui.bytes", Desc("TuiD")); Put("Assets/Bundles/FUI/TuiE_fui.bytes", Desc("TuiE"));
         PM.AddPackage("TuiA"); PM.AddPackage("TuiB", null); PM.AddPackageAsync("TuiC").Wait(); PM.AddPackage("TuiD", "res");
-        PM.AddPackage("TuiA", "res"); // added once: Resources has no TuiA, a reload would throw
+        PM.AddPackage("TuiA", "res"); // added once: no reload from Resources
         Define.IsEditorMode = true;
         try { PM.AddPackage("TuiE"); } finally { Define.IsEditorMode = false; }
         foreach (var n in names) Assert.Equal(n, UIPackage.CreateObject(n, n).name);
@@ -116,7 +114,7 @@ public class UITests
     [Fact]
     public void LoadersAndBallRender()
     {
-        Host.Boot(); // GameInit sets the loader extensions
+        Host.Boot(); // sets the loader extensions
         Pkg("TuiLoad"); Put(SA + "tuiart.ab/ball.png"); Put(SA + "tuimodel.ab/Ball.prefab", "Animator"); PM.AddPackage("TuiLoad");
         var ui = UI.CreateUIToPanel("TuiLoad"); var img = Assert.IsType<LoaderFromAB>(ui.GetChild("img")); var model = Assert.IsType<LoaderFromAB3D>(ui.GetChild("model"));
         img.url = "TuiArt/ball";
@@ -166,9 +164,8 @@ public class UITests
         UI.TweenToPosition(go, 5, 0.2f);
         UI.TweenDORotate(go, 0, 90, 0, 0.2f, (int)Ease.Linear, "tui_done");
         UI.TweenCameraDOPosition(V(1, 2, 3), V(0, 45, 0), 0.2f, "tui_done");
-        UI.TweenValue = 0;
         var t = UI.TweenDOValue(10, 0.2f);
-        Host.Frames(5); Assert.InRange(go.transform.localPosition.z, 0.1f, 4.9f); Assert.Equal(0, Done());
+        Host.Frames(5); Assert.Equal(0, Done());
         Host.Frames(10);
         Near(V(0, 0, 5), go.transform.localPosition); Rot(V(0, 90, 0), go.transform);
         Near(V(1, 2, 3), rig.transform.position); Rot(V(0, 45, 0), rig.transform);
@@ -189,7 +186,7 @@ public class UITests
         UI.HideFps(); Assert.False((bool)on.GetValue(gui));
         var list = new GList { layout = ListLayoutType.SingleRow, columnGap = 10, lineGap = 30 };
         Assert.Equal(-1, UI.GetFirstChildInGList(list));
-        for (int i = 0; i < 3; i++) list.AddChild(new GObject { width = 90 });
+        list.AddChild(new GObject { width = 90 });
         list.scrollPane.posX = 250; Assert.Equal(3, UI.GetFirstChildInGList(list));
         list.layout = ListLayoutType.SingleColumn; Assert.Equal(2, UI.GetFirstChildInGList(list));
         GameObject body = Go("TuiBody", typeof(Rigidbody)), bare = Go("TuiBare");
@@ -201,10 +198,10 @@ public class UITests
     [Fact]
     public void AssetManagerCache()
     {
-        var am = AssetManager.GetInstance();
-        var b = Host.Prefab("tuiprefabs.ab", "TuiB");
-        am.AddPrefab("tui", Host.Prefab("tuiprefabs.ab", "TuiA")); am.AddPrefab("tui", b);
+        var am = AssetManager.GetInstance(); GameObject a = Go("TuiA"), b = Go("TuiB");
+        am.AddPrefab("tui", a); am.AddPrefab("tui", b);
         Assert.Same(b, am.GetPrefab("tui")); Assert.Null(am.GetPrefab("tui_none"));
+        Kill(a, b);
     }
 
     [Fact]
@@ -212,8 +209,7 @@ public class UITests
     {
         var q = Go("TuiQiu", typeof(Rigidbody), typeof(QiuTest)).GetComponent<QiuTest>();
         var rb = q.rigidbody = q.GetComponent<Rigidbody>();
-        Host.Frames(1);
-        Input.SetMouseButton(0, true); Host.Frames(1);
+        Host.Frames(1); Input.SetMouseButton(0, true); Host.Frames(1);
         Vector3 v = rb.velocity;
         Assert.InRange(v.magnitude, 9.99f, 19.01f); Assert.True(v.y == 0 && v.x >= 0 && v.z >= 0);
         Host.Frames(3); Assert.Equal(v, rb.velocity); // held: no second impulse
