@@ -12,11 +12,10 @@ namespace FairyGUI
         public int height => nativeTexture.height;
     }
 
-    public class GLoader : GObject
+    // What GLoader and GLoader3D share: setting a url that is not "ui://" calls LoadExternal.
+    public abstract class GLoaderBase : GObject
     {
         string _url;
-        public NTexture texture { get; private set; }
-
         public string url
         {
             get => _url;
@@ -29,7 +28,16 @@ namespace FairyGUI
             }
         }
 
-        protected virtual void LoadExternal()
+        protected abstract void LoadExternal();
+        protected abstract void ClearContent();
+        public override void Dispose() { ClearContent(); base.Dispose(); }
+    }
+
+    public class GLoader : GLoaderBase
+    {
+        public NTexture texture { get; private set; }
+
+        protected override void LoadExternal()
         {
             Texture2D tex = Resources.Load<Texture2D>(url);
             if (tex != null) onExternalLoadSuccess(new NTexture(tex));
@@ -40,43 +48,26 @@ namespace FairyGUI
         protected void onExternalLoadSuccess(NTexture texture) => this.texture = texture;
         protected void onExternalLoadFailed() => texture = null;
 
-        void ClearContent()
+        protected override void ClearContent()
         {
             if (texture != null) FreeExternal(texture);
             texture = null;
         }
-
-        public override void Dispose() { ClearContent(); base.Dispose(); }
     }
 
-    public class GLoader3D : GObject
+    public class GLoader3D : GLoaderBase
     {
-        string _url;
         public GameObject wrapTarget { get; private set; }
 
-        public string url
-        {
-            get => _url;
-            set
-            {
-                if (_url == value) return;
-                ClearContent();
-                _url = value;
-                if (!string.IsNullOrEmpty(value) && !value.StartsWith("ui://")) LoadExternal();
-            }
-        }
-
-        protected virtual void LoadExternal() { }
+        protected override void LoadExternal() { }
         protected virtual void FreeExternal() { }
         public void SetWrapTarget(GameObject target, bool cloneMaterial, int width, int height) => wrapTarget = target;
 
-        void ClearContent()
+        protected override void ClearContent()
         {
             if (wrapTarget != null) FreeExternal();
             wrapTarget = null;
         }
-
-        public override void Dispose() { ClearContent(); base.Dispose(); }
     }
 
     public static class UIObjectFactory
