@@ -42,7 +42,6 @@ namespace FairyGUI
     {
         readonly List<GObject> children = new List<GObject>();
         public ScrollPane scrollPane { get; protected set; }
-        public int numChildren => children.Count;
 
         public GObject AddChild(GObject child)
         {
@@ -76,7 +75,7 @@ namespace FairyGUI
 
     public class ScrollPane
     {
-        public float posX, posY;
+        public float posX;
     }
 
     public enum ListLayoutType { SingleColumn, SingleRow }

@@ -38,7 +38,6 @@ namespace UnityEngine
         public Texture mainTexture { get; set; }
         public void SetFloat(string name, float value) => floats[name] = value;
         public float GetFloat(string name) => floats.TryGetValue(name, out var v) ? v : 0f;
-        public bool HasProperty(string name) => floats.ContainsKey(name);
     }
 
     public class Sprite : Object { }

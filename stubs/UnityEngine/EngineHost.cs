@@ -111,7 +111,6 @@ namespace UnityEngine
     {
         static readonly bool[] held = new bool[3], down = new bool[3], up = new bool[3];
         public static Vector3 mousePosition { get; set; }
-        public static bool GetMouseButton(int button) => held[button];
         public static bool GetMouseButtonDown(int button) => down[button];
         public static bool GetMouseButtonUp(int button) => up[button];
 

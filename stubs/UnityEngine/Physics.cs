@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct RaycastHit
@@ -79,7 +78,6 @@ namespace UnityEngine
 
     public class CharacterController : Collider
     {
-        public bool isGrounded => true;
         public bool SimpleMove(Vector3 speed)
         {
             transform.position += new Vector3(speed.x, 0, speed.z) * Time.deltaTime;
@@ -105,7 +103,6 @@ namespace UnityEngine
             velocity += force;
         }
         public void Sleep() { v = w = Vector3.zero; sleeping = true; }
-        public void WakeUp() => sleeping = false;
         public bool IsSleeping() => sleeping;
 
         // Sweeps this body's own enabled Sphere and Box colliders along direction against every other
