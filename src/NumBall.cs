@@ -38,7 +38,7 @@ public class NumBall : BallBase
         if (min == float.MaxValue)
             return;
         moveDir = best.normalized;
-        speed = min * _nMoveDamping / Time.fixedDeltaTime * 1.2f + _nStop;
+        speed = min * _nMoveDamping / (1 - _nMoveDamping) / Time.fixedDeltaTime * 1.2f + _nStop;
         ballRgb.velocity = moveDir * speed;
         isBallStop = false;
     }
@@ -105,7 +105,8 @@ public class NumBall : BallBase
         {
             BallBase otherBall = collision.gameObject.GetComponent<BallBase>();
             speed = speed - speed * _nColliderDamping;
-            FightMusicManager.GetInstance().Play("GameMusic/BallCollider", speed / 5);
+            if (speed >= _nStop)
+                FightMusicManager.GetInstance().Play("GameMusic/BallCollider", speed / 5);
             Vector3 toOther = (collision.transform.position - transform.position).normalized;
             float angle = Vector3.SignedAngle(moveDir, toOther, Vector3.up);
             // The other ball is behind: this ball keeps its speed and gives nothing.

@@ -15,6 +15,8 @@ public class VirtaulBall : MonoBehaviour
 
     private void OnCollisionEnter(Collision collision) { _Overlap(collision.collider, true); }
 
+    private void OnCollisionExit(Collision collision) { _Overlap(collision.collider, false); }
+
     private void _Overlap(Collider other, bool overlap)
     {
         if (isFreeBall && (other.tag == "Ball" || other.tag == "Wall"))

@@ -414,9 +414,9 @@ public class WriteBall : BallBase
                     .normalized;
                 Vector3 temp2 = VectorHelper.ToVector3(temp.x - transform.position.x, 0.03f,
                     temp.z - transform.position.z);
-                // Cushion or pocket aim draws only on aim line 0, and only the guide ball shows
+                // Cushion or pocket aim draws only on guide line 0, and only the guide ball shows
                 // the end point.
-                LineRenderer line = vLineList[0];
+                LineRenderer line = vGuideLine[0];
                 line.transform.position = transform.position;
                 line.SetPosition(1, temp2);
                 line.gameObject.SetActive(true);
@@ -608,7 +608,7 @@ public class WriteBall : BallBase
         
         // The ball stops only when base speed is below _nStop, forward spin is gone and no
         // post-contact push remains.
-        if (speed < _nStop && _forwardAddSpeed == 0)
+        if (speed < _nStop && Mathf.Abs(_forwardAddSpeed) < _stopAdd)
         {
             if (!_isCollider || _colliderForwardSpeed == 0)
             {
@@ -691,7 +691,7 @@ public class WriteBall : BallBase
             }
 
             // Side spin that would turn the rebound back into the cushion is dropped.
-            if (Mathf.Abs(angle + _leftAddDot) >= 90)
+            if (Mathf.Abs(Vector3.SignedAngle(Vector3.Reflect(temp, contactPoint.normal), contactPoint.normal, Vector3.up) - _leftAddDot) >= 90)
             {
                 _leftAddDot = 0;
             }

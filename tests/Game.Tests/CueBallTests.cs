@@ -141,6 +141,11 @@ public class CueBallTests : IDisposable
         Near(wb.guideBall.transform.position, V(0, 0, 0.9f));
         Assert.Equal(-1, wb.onceID);
         m.HideGuideLine();
+        // Cushion: guide line 0 only, not the aim line.
+        m.ShowGuideLine(new(1, 0), 10);
+        Assert.True(On(lines[0]) && !On(wb.vLineList[0]));
+        Near(wb.guideBall.transform.position, V(0.9f, 0, 0));
+        m.HideGuideLine();
         Assert.False(lines.Exists(On) || wb.guideBall.activeSelf);
     }
 
@@ -164,6 +169,12 @@ public class CueBallTests : IDisposable
         Host.Frames(60);
         Assert.Equal(Vector3.zero, wb.ballRgb.velocity);
         Assert.True(m.IsStop());
+        // Forward spin that touches no ball stops too.
+        m.SetWriteBallProperty(0.01f, 0.03f, 1, 0.2f);
+        m.ShowAimLine(new(1, 0), 10);
+        m.HitBall(5, new(1, 0), 0.4f, 0.5f, 0.5f);
+        Host.Frames(60);
+        Assert.True(m.IsStop() && wb.ballRgb.velocity == Vector3.zero);
     }
 
     [Fact]
@@ -175,13 +186,17 @@ public class CueBallTests : IDisposable
         m.SetWriteBallProperty(0.01f, 0.03f, 10, 0.05f);
         m.SetBallProperty(0.01f, 0.1f, 0.25f, 0.05f);
 
-        // Cushion: damped, reflected, turned by the side spin (10*10*0.5 = 50 degrees).
-        m.ShowAimLine(new(1, 1), 10);
-        Vector3 d = wb.hitDir;
-        m.HitBall(10, new(1, 1), 0, 0.5f, 0);
-        Hit(go, wallX, V(0.95f, 0, 0.9f), Vector3.left);
-        Assert.Equal(7.5f, wb.speed, 4);
-        Assert.Equal(50f, Vector3.SignedAngle(Vector3.Reflect(d, Vector3.left), wb.moveDir, Vector3.up), 1);
+        // Cushion: damped, reflected, turned by the side spin (10*10*0.3 = 30 degrees); a turn of
+        // 50 would head back into the cushion after the 45 degree rebound and is dropped.
+        foreach (var (left, turn) in new[] { (0.3f, 30f), (0.5f, 0f) })
+        {
+            m.ShowAimLine(new(1, 1), 10);
+            Vector3 d = wb.hitDir;
+            m.HitBall(10, new(1, 1), 0, left, 0);
+            Hit(go, wallX, V(0.95f, 0, 0.9f), Vector3.left);
+            Assert.Equal(7.5f, wb.speed, 4);
+            Assert.Equal(turn, Vector3.SignedAngle(Vector3.Reflect(d, Vector3.left), wb.moveDir, Vector3.up), 1);
+        }
 
         // Unpredicted cut at 36.87 degrees: cos 0.8 of the speed to the object ball.
         m.ShowAimLine(new(1, 0), 10);
@@ -202,7 +217,7 @@ public class CueBallTests : IDisposable
         Assert.True(ball.GetComponent<NumBall>().isFire);
         Assert.False(wb.bFireBall);
         var audio = GameObject.Find("FightMusicManager").GetComponent<AudioSource>();
-        Assert.True(audio.isPlaying);
+        Assert.True(audio.isPlaying && audio.volume > 0);
         Assert.Equal("BallCollider", audio.clip.name);
     }
 
@@ -255,6 +270,14 @@ public class CueBallTests : IDisposable
         m.OverFreeBall(new List<Vector3>());
         Near(go.transform.position, V(0.5f, 0, -0.5f));
         Assert.True(go.activeSelf && !wb.virtualBall.activeSelf && !wb.virBall.isCollider);
+
+        // Accepted once the ghost ball has left the cushion again.
+        m.StartFreeBall();
+        Hit(wb.virtualBall, wallX, V(0.95f, 0, 0), Vector3.left);
+        m.VirtualBallMove(V(0.3f, 0, 0));
+        wb.virtualBall.SendMessage("OnCollisionExit", new Collision(wallX.GetComponent<Collider>()));
+        m.OverFreeBall(near);
+        Near(go.transform.position, V(0.3f, 0, 0));
 
         m.CloseFreeBall();
         Assert.True(!wb.freeBallRing.activeSelf && m.GetEffectObj().activeSelf);

@@ -162,11 +162,13 @@ public class TableTests
         var hole = new GameObject("hole5") { tag = "Hole" };
         hole.transform.position = new Vector3(bx, 0, 0.5f);
         var hc = hole.AddComponent<SphereCollider>();
+        b.SetBallProperty(0.4f, 0.5f, 0.2f, 0.05f);
         b.GotoGoal(0.1f);
         Host.Frames(3);
         N(nb.ballRgb.velocity, 0, 0, 0);
-        Host.Frames(10);
-        Assert.True(b.GetPosition().z > 0.1f && Mathf.Abs(b.GetPosition().x - bx) < 1e-3f);
+        Host.Frames(30);
+        // Reaches the pocket centre whatever the move damping.
+        Assert.True(b.GetPosition().z > 0.5f && Mathf.Abs(b.GetPosition().x - bx) < 1e-3f);
         gb.SendMessage("OnTriggerEnter", hc);
         Assert.True(Logged(from, "callback_goal_event_message ball 3 goal hole5") && !gb.activeSelf && b.IsStop());
         Object.Destroy(hole); Object.Destroy(cushion.gameObject); a.Dispose(); b.Dispose();
