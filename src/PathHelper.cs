@@ -14,5 +14,5 @@ public static class PathHelper
     /// </summary>
     public static string AppHotfixResPath => Application.persistentDataPath;
 
-    public static string AppResPath4Web => "file://" + Application.streamingAssetsPath;
+    public static string AppResPath4Web => (Application.streamingAssetsPath.Contains("://") ? "" : "file://") + Application.streamingAssetsPath;
 }

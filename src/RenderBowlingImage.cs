@@ -6,10 +6,11 @@ using UnityEngine;
 public class RenderBowlingImage
 {
     private readonly GameObject _root;
+    private readonly RenderTexture _renderTexture;
 
     public RenderBowlingImage(GGraph holder)
     {
-        RenderTexture renderTexture = new RenderTexture((int)holder.width, (int)holder.height, 24);
+        RenderTexture renderTexture = _renderTexture = new RenderTexture((int)holder.width, (int)holder.height, 24);
         // The stage sits far below the table so that rays and sweeps on the table never meet it.
         _root = new GameObject("RenderBowlingImage");
         _root.transform.position = new Vector3(0, -1000, 0);
@@ -39,5 +40,12 @@ public class RenderBowlingImage
             quad.transform.localPosition = new Vector3(0, 0, depth--);
             quad.AddComponent<MeshRenderer>().material.mainTexture = texture.nativeTexture;
         }
+    }
+
+    // Destroys the stage (camera, ball and backdrops) and its render texture.
+    public void Release()
+    {
+        Object.Destroy(_root);
+        Object.Destroy(_renderTexture);
     }
 }

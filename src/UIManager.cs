@@ -175,7 +175,6 @@ public class UIManager : Singleton<UIManager>
             // either way counts as a pottable line.
             if (Math.Abs(Vector3.SignedAngle(holeToObs.normalized, obsToWrite.normalized, Vector3.up)) <= angle)
             {
-                structdata.isGoal = true;
                 // Two radii behind the object ball on the far side from the hole is where the cue
                 // ball centre must be at contact.
                 aimPos = obsPos + ((obsPos - tempholePos).normalized * sphere.radius * 2);
@@ -193,6 +192,7 @@ public class UIManager : Singleton<UIManager>
                         aimDir = VectorHelper.ToVector2(aimPos.x - writeBall.transform.position.x, aimPos.z - writeBall.transform.position.z);
                         structdata.aimDir = aimDir;
                         structdata.aimPos = aimPos;
+                        structdata.isGoal = true;
                         break;
                     }
                 }
@@ -203,9 +203,6 @@ public class UIManager : Singleton<UIManager>
             }
 
             aimPos = obsPos;
-            // isGoal is overwritten on every non-aligned hole, so its final value reflects the
-            // last hole visited, not the chosen aim.
-            structdata.isGoal = false;
             Vector3 toObs = aimPos - VectorHelper.ToVector3(writeBall.transform.position.x, 0, writeBall.transform.position.z);
             RaycastHit hit;
             if (rigidbody.SweepTest(toObs.normalized, out hit))
@@ -217,6 +214,7 @@ public class UIManager : Singleton<UIManager>
                     aimDir = VectorHelper.ToVector2(aimPos.x - writeBall.transform.position.x, aimPos.z - writeBall.transform.position.z);
                     structdata.aimDir = aimDir;
                     structdata.aimPos = aimPos;
+                    structdata.isGoal = false;
                 }
             }
 
@@ -439,8 +437,8 @@ public class UIManager : Singleton<UIManager>
         }
         GameObject go = GameObject.Instantiate(player, Vector3.zero, Quaternion.identity);
 
-        // Without a ReferenceCollector the model stays at the scene root, and the zero position
-        // and rotation below are world values.
+        // Without a ReferenceCollector or its node the model stays at the scene root, and the zero
+        // position and rotation below are world values.
         if (gameObject.TryGetComponent<ReferenceCollector>(out ReferenceCollector referenceCollector))
         {
             GameObject nodeB = referenceCollector.Get<GameObject>(node);//主节点
@@ -448,9 +446,10 @@ public class UIManager : Singleton<UIManager>
             {
                 Debug.LogWarning($"FightMember.GetMemberChild {node} 为空");
             }
-
-            // A missing node is only logged; nodeB.transform then throws.
-            go.transform.SetParent(nodeB.transform);
+            else
+            {
+                go.transform.SetParent(nodeB.transform);
+            }
         }
 
         go.transform.localPosition = Vector3.zero;
@@ -614,7 +613,10 @@ public class UIManager : Singleton<UIManager>
         Camera.main.transform.parent.transform.DOMove(move_pos, move_time).SetEase(Ease.Linear).OnComplete(() =>
         {
             Debug.Log("===TweenCameraDOPosition=callbackName==" + callbackName);
-            APP.EventManager.CallLuaFunc(callbackName);
+            if (callbackName != "")
+            {
+                APP.EventManager.CallLuaFunc(callbackName);
+            }
         });
         Camera.main.transform.parent.transform.DORotate(move_rot, move_time).SetEase(Ease.Linear);
     }
@@ -649,7 +651,7 @@ public class UIManager : Singleton<UIManager>
     /// <param name="b"></param>
     public void RenderBowlingTexture(GGraph gObj, GObject a, GObject b = null)
     {
-        // Each call replaces the previous render image without releasing it.
+        _renderImage?.Release();
         _renderImage = new RenderBowlingImage(gObj);
         _renderImage.SetBackground(a, b);
     }

@@ -138,9 +138,7 @@ public class UIPackageManager : Singleton<UIPackageManager>
 
             if (packages.ContainsKey(type))
             {
-                // The entry was stored under type but is removed by package.name, so this works
-                // only when the two are equal.
-                packages.Remove(package.name);
+                packages.Remove(type);
             }
         }
 

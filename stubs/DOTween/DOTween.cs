@@ -9,7 +9,7 @@ namespace DG.Tweening
     public delegate T DOGetter<out T>();
     public delegate void DOSetter<in T>(T pNewValue);
 
-    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc }
+    public enum Ease { Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic, InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo, InCirc, OutCirc, InOutCirc, InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack, InBounce, OutBounce, InOutBounce }
     public enum LoopType { Restart, Yoyo }
     public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
 
@@ -46,7 +46,8 @@ namespace DG.Tweening
             {
                 complete = true;
                 playing = false;
-                onComplete?.Invoke();
+                try { onComplete?.Invoke(); }
+                catch (Exception e) { Debug.LogException(e); }
                 if (autoKill && parent == null) killed = true;
             }
         }
@@ -142,18 +143,23 @@ namespace DG.Tweening
         {
             int i = (int)ease;
             if (i == 1) return t;
-            if (i < 2 || i > 22) i = (int)Ease.OutQuad;
+            if (i < 2 || i > 31) i = (int)Ease.OutQuad;
             int g = (i - 2) / 3;
             switch ((i - 2) % 3)
             {
                 case 0: return In(g, t);
                 case 1: return 1f - In(g, 1f - t);
-                default: return t < 0.5f ? In(g, 2f * t) / 2f : 1f - In(g, 2f - 2f * t) / 2f;
+                default: return t < 0.5f ? In(g, 2f * t, true) / 2f : 1f - In(g, 2f - 2f * t, true) / 2f;
             }
         }
 
-        // g: 0 sine, 1..4 power 2..5, 5 expo, 6 circ
-        static float In(int g, float t) => g == 0 ? 1f - (float)Math.Cos(t * Math.PI / 2) : g == 5 ? (t <= 0 ? 0 : (float)Math.Pow(2, 10 * (t - 1))) : g == 6 ? 1f - (float)Math.Sqrt(1 - t * t) : (float)Math.Pow(t, g + 1);
+        // g: 0 sine, 1..4 power 2..5, 5 expo, 6 circ, 7 elastic, 8 back, 9 bounce; the halves of an InOut (io) have
+        // the wider elastic period (0.45 for 0.3) and back overshoot (1.70158 * 1.525) of the standard InOut curves.
+        static float In(int g, float t, bool io = false) => g == 7 ? Elastic(t, io ? 0.45f : 0.3f) : g == 8 ? Back(t, io ? 1.70158f * 1.525f : 1.70158f) : g == 9 ? 1f - OutBounce(1f - t) : g == 0 ? 1f - (float)Math.Cos(t * Math.PI / 2) : g == 5 ? (t <= 0 ? 0 : (float)Math.Pow(2, 10 * (t - 1))) : g == 6 ? 1f - (float)Math.Sqrt(1 - t * t) : (float)Math.Pow(t, g + 1);
+        static float Elastic(float t, float p) => t <= 0 || t >= 1 ? t : -(float)(Math.Pow(2, 10 * (t - 1)) * Math.Sin((t - 1 - p / 4) * 2 * Math.PI / p));
+        static float Back(float t, float s) => t * t * ((s + 1) * t - s);
+        static float OutBounce(float t) => t < 1 / 2.75f ? B(t, 0) : t < 2 / 2.75f ? B(t - 1.5f / 2.75f, 0.75f) : t < 2.5f / 2.75f ? B(t - 2.25f / 2.75f, 0.9375f) : B(t - 2.625f / 2.75f, 0.984375f);
+        static float B(float x, float c) => 7.5625f * x * x + c;
     }
 
     public static class TweenSettingsExtensions

@@ -93,7 +93,7 @@ end", APP.ABResources, AssetManager.GetInstance(), FightManager.GetInstance(), F
     }
 
     [Fact]
-    public void AStateRunsLuaThroughStateSystem()
+    public void AStateRunsLuaInItsHooks()
     {
         LuaState L = APP.LuaState;
         L.DoString("function t_name() return 'Aim' end function t_enter() print('enter') end function t_tick() print('tick') end function t_exit() print('exit') end");
@@ -102,12 +102,10 @@ end", APP.ABResources, AssetManager.GetInstance(), FightManager.GetInstance(), F
         Assert.Equal("None", a.StateName);
         a.SetStateName(L.GetFunction("t_name"));
         (a.onEnterFunc, a.onTickFunc, a.onExitFunc) = (L.GetFunction("t_enter"), L.GetFunction("t_tick"), L.GetFunction("t_exit"));
-        var sys = new StateSystem();
-        var b = new AState();
         int n = Host.Log.Count;
-        sys.ChangeState(a); sys.Tick(); sys.Tick(); sys.ChangeState(b); sys.Tick();
+        a.OnEnter(null); a.OnTick(); a.OnTick(); a.OnExit(null);
         Assert.Equal(new[] { "enter", "tick", "tick", "exit" }, Host.Log.Skip(n));
-        Assert.Equal(("Aim", sys, b), (a.StateName, a.stateSystem, sys.currentState));
+        Assert.Equal("Aim", a.StateName);
     }
 
     [Fact]

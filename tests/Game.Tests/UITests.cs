@@ -74,6 +74,8 @@ public class UITests
         s = UI.AiAimOne(L(side, line), cue, obj, 10);
         Assert.True(s.isGoal); Near(ghost, s.aimPos); Near(V(ghost.x, ghost.z), s.aimDir);
         Assert.False(UI.AiAimOne(L(line), cue, obj, 5).isGoal);
+        s = UI.AiAimOne(L(V(2, 0, 3), line), cue, obj, 10); // the nearer straight aim wins: no goal
+        Assert.False(s.isGoal); Near(V(0, 0, 3), s.aimPos);
         Near(V(0, 0, 5), UI.GetNearPos(obj, L(side, line, V(0, 0, 5)))); Near(Vector3.zero, UI.GetNearPos(obj, L()));
         Kill(cue, obj);
     }
@@ -109,6 +111,8 @@ public class UITests
         foreach (var n in names) PM.RemovePackage(n);
         Assert.All(names, n => Assert.Null(UIPackage.GetByName(n)));
         Assert.Null(APP.ABResources.GetAssetBundle("tuia_fui.ab") ?? APP.ABResources.GetAssetBundle("tuia.ab"));
+        Pkg("TuiF"); PM.AddPackage("tuif"); PM.RemovePackage("tuif"); PM.AddPackage("tuif"); // type is not the package name
+        Assert.NotNull(UIPackage.GetByName("TuiF")); PM.RemovePackage("tuif");
     }
 
     [Fact]
@@ -124,7 +128,8 @@ public class UITests
         UI.RenderBowlingTexture(graph, img); var stage = GameObject.Find("RenderBowlingImage");
         Assert.Equal((64, 32), (graph.texture.width, graph.texture.height));
         Assert.Same(img.texture.nativeTexture, stage.transform.Find("Background_img").GetComponent<MeshRenderer>().material.mainTexture);
-        Kill(stage);
+        var old = graph.texture.nativeTexture; UI.RenderBowlingTexture(graph, img); // releases the old stage
+        Assert.True(stage == null && old == null); Kill(GameObject.Find("RenderBowlingImage"));
         img.url = "TuiArt/none"; Assert.Null(img.texture);
         img.url = "TuiArt/ball"; img.url = "ui://TuiLoad/x"; model.url = "";
         Assert.True(img.texture == null && m == null);
@@ -150,6 +155,8 @@ public class UITests
         UI.PlayUI3DObjectAnim(m, "jump", 0.5f); Assert.Equal(0.5f, anim.GetCurrentAnimatorStateInfo(0).normalizedTime);
         UI.RemoveModelFromUIObject(holder, "node");
         Assert.True(node.transform.childCount == 0 && node != null && m == null);
+        Kill(loose); UI.CreateModelToUIObject(holder, "TuiModel/Ball", "none"); // missing node: at the scene root
+        loose = GameObject.Find("Ball(Clone)"); Assert.True(loose.transform.parent == null);
         Kill(holder, bare, loose);
     }
 
@@ -165,15 +172,23 @@ public class UITests
         UI.TweenDORotate(go, 0, 90, 0, 0.2f, (int)Ease.Linear, "tui_done");
         UI.TweenCameraDOPosition(V(1, 2, 3), V(0, 45, 0), 0.2f, "tui_done");
         var t = UI.TweenDOValue(10, 0.2f);
+        var eases = new[] { (Ease.InElastic, -1.40625f), (Ease.OutBack, 97.8928f), (Ease.InOutBounce, 45f) }.Select(e => (e, Go("TuiEase"))).ToArray();
+        foreach (var ((ease, _), g) in eases) UI.TweenDORotate(g, 0, 90, 0, 0.2f, (int)ease);
         Host.Frames(5); Assert.Equal(0, Done());
+        foreach (var ((_, y), g) in eases) { Rot(V(0, y, 0), g.transform); Kill(g); } // halfway
         Host.Frames(10);
         Near(V(0, 0, 5), go.transform.localPosition); Rot(V(0, 90, 0), go.transform);
         Near(V(1, 2, 3), rig.transform.position); Rot(V(0, 45, 0), rig.transform);
         Assert.Equal((2, 0f), (Done(), UI.TweenValue));
         t.Play(); Host.Frames(15);
         Assert.Equal(10, UI.TweenValue, 3);
+        APP.LuaState.DoString("function tui_err() error('tui_err') end");
+        UI.TweenDORotate(rig, 0, 0, 0, 0.02f, (int)Ease.Linear, "tui_err");
         UI.TweenDORotate(go, 0, 0, 0, 0.02f, (int)Ease.Linear); // no callback name
-        Host.Frames(3); Rot(Vector3.zero, go.transform); Assert.Equal(2, Done());
+        UI.TweenCameraDOPosition(Vector3.zero, Vector3.zero, 0.02f); // nor here
+        Host.Frames(3); Rot(Vector3.zero, go.transform); Near(Vector3.zero, rig.transform.position); Assert.Equal(2, Done());
+        Assert.Equal(0, rig.transform.DOKill()); // the failed tween is ended, its error logged
+        Assert.Equal(new[] { "LuaException" }, Host.Log.Skip(n).Where(l => l.Contains("Exception")).Select(l => l.Split(':')[0]));
         t.Kill(); Kill(rig, go);
     }
 
