@@ -59,6 +59,8 @@ public class FightMember : IDisposable
 
 	private Action<int> reachedCallBack;
 
+	private Tweener gotoTweener;
+
 	private Renderer renderer;
 
 	private AudioSource audioSource;
@@ -155,11 +157,18 @@ public class FightMember : IDisposable
 			cc = member.GetComponent<CharacterController>();
 			ct = member.GetComponent<CharacterCtrl>();
 			bc = member.GetComponent<BowlingCtrl>();
-			renderer = GetMemberChild("Body")?.GetComponent<Renderer>();
+			GameObject body = GetMemberChild("Body");
+			if ((bool)body)
+			{
+				renderer = body.GetComponent<Renderer>();
+			}
 			colliderObj = GetMemberChild("Collider");
 			if ((bool)colliderObj)
 			{
-				triggerEvent = colliderObj.TryGetComponent(out TriggerEvent component) ? component : colliderObj.AddComponent<TriggerEvent>();
+				if (!colliderObj.TryGetComponent<TriggerEvent>(out triggerEvent))
+				{
+					triggerEvent = colliderObj.AddComponent<TriggerEvent>();
+				}
 				triggerEvent.id = id;
 				triggerEvent.onEnterAction = OnTriggerEnter;
 				triggerEvent.onStayAction = OnTriggerStay;
@@ -517,10 +526,25 @@ public class FightMember : IDisposable
 
 	public void Stop()
 	{
+		if (gotoTweener != null)
+		{
+			gotoTweener.Kill();
+		}
 	}
 
+	/// <summary>
+	/// Moves member in a straight line at moveSpeed units per second and calls cb on arrival. The
+	/// project has no path finding, so autoFindPath leaves the path straight.
+	/// </summary>
 	public void GotoPosition(float x, float y, float z, Action<int> cb = null, bool autoFindPath = true)
 	{
+		if (CanGotoPosition && (bool)member)
+		{
+			Stop();
+			reachedCallBack = cb;
+			Vector3 vector = VectorHelper.ToVector3(x, y, z);
+			gotoTweener = member.transform.DOMove(vector, Vector3.Distance(member.transform.position, vector) / (float)moveSpeed).SetEase(Ease.Linear).OnComplete(ReachedCallBack);
+		}
 	}
 
 	public void ReachedCallBack()
@@ -645,8 +669,7 @@ public class FightMember : IDisposable
 			position.z = memberChild.transform.position.z;
 			return position;
 		}
-		// This fallback runs only when member is missing, so it dereferences a null member.
-		return member.transform.position;
+		return lastestPos;
 	}
 
 	public Vector3 GetHeightPosition()
@@ -1090,7 +1113,16 @@ public class FightMember : IDisposable
 
 	public void SetNodeActive(string game_node, bool active, bool release = false)
 	{
-		if (GetMemberChild(game_node) != null)
+		if (nodeDict.ContainsKey(game_node))
+		{
+			nodeDict[game_node].SetActive(active);
+			if (release)
+			{
+				UnityEngine.Object.Destroy(nodeDict[game_node]);
+				nodeDict.Remove(game_node);
+			}
+		}
+		else if (GetMemberChild(game_node) != null)
 		{
 			GetMemberChild(game_node).SetActive(active);
 		}
@@ -1277,7 +1309,7 @@ public class FightMember : IDisposable
 
 	/// <summary>
 	/// Returns the four bottom corners of the "Collider" box in world space, ordered front-right,
-	/// front-left, back-right, back-left. Scale is not applied to size.
+	/// front-left, back-right, back-left, taken through the collider's transform.
 	/// </summary>
 	public Vector3[] GetColliderRect()
 	{
@@ -1288,11 +1320,11 @@ public class FightMember : IDisposable
 			return array;
 		}
 		BoxCollider component = transform.GetComponent<BoxCollider>();
-		Vector3 vector = transform.position + component.center;
-		Vector3 vector2 = vector + transform.forward * (component.size.z / 2f) + transform.right * (component.size.x / 2f) - transform.up * (component.size.y / 2f);
-		Vector3 vector3 = vector + transform.forward * (component.size.z / 2f) - transform.right * (component.size.x / 2f) - transform.up * (component.size.y / 2f);
-		Vector3 vector4 = vector - transform.forward * (component.size.z / 2f) + transform.right * (component.size.x / 2f) - transform.up * (component.size.y / 2f);
-		Vector3 vector5 = vector - transform.forward * (component.size.z / 2f) - transform.right * (component.size.x / 2f) - transform.up * (component.size.y / 2f);
+		Vector3 vector = component.size / 2f;
+		Vector3 vector2 = transform.TransformPoint(component.center + VectorHelper.ToVector3(vector.x, 0f - vector.y, vector.z));
+		Vector3 vector3 = transform.TransformPoint(component.center + VectorHelper.ToVector3(0f - vector.x, 0f - vector.y, vector.z));
+		Vector3 vector4 = transform.TransformPoint(component.center + VectorHelper.ToVector3(vector.x, 0f - vector.y, 0f - vector.z));
+		Vector3 vector5 = transform.TransformPoint(component.center + VectorHelper.ToVector3(0f - vector.x, 0f - vector.y, 0f - vector.z));
 		array[0] = vector2;
 		array[1] = vector3;
 		array[2] = vector4;
@@ -1428,9 +1460,10 @@ public class FightMember : IDisposable
 		if (lineRenderer == null)
 		{
 			APP.ABResources.LoadBundle(AssetBundleHelper.StringToAB(StringHelper.GetSplitAB(aim_model)));
-			gameObject = UnityEngine.Object.Instantiate(GameObjectHelper.GetObjectInABPaths(StringHelper.GetSplitAB(aim_model), StringHelper.StringToSplit(aim_model)));
+			gameObject = GameObjectHelper.GetObjectInABPaths(StringHelper.GetSplitAB(aim_model), StringHelper.StringToSplit(aim_model));
 			if (gameObject != null)
 			{
+				gameObject = UnityEngine.Object.Instantiate(gameObject);
 				lineRenderer = gameObject.GetComponent<LineRenderer>();
 			}
 		}
@@ -1452,7 +1485,7 @@ public class FightMember : IDisposable
 		if (type == "line" || !(type == "target"))
 		{
 			ray = new Ray(position, GetMemberChild(startNode).transform.forward);
-			if (Physics.Raycast(ray, out hit))
+			if (Physics.Raycast(ray, out hit, distance))
 			{
 				if (hit.transform.tag == "Penetrating")
 				{
@@ -1506,6 +1539,10 @@ public class FightMember : IDisposable
 
 	public void SetShadowActive(bool isOn)
 	{
+		if ((bool)shadowProjectorObjects)
+		{
+			shadowProjectorObjects.SetActive(isOn);
+		}
 		GameObject memberChild = GetMemberChild("Body");
 		if ((bool)memberChild)
 		{

@@ -523,14 +523,13 @@ public class FightObstacle : System.IDisposable
             return rects;
         }
 
-        //自身世界坐标
-        Vector3 rota = obstacle.transform.position + boxCollider.center;
+        Vector3 half = boxCollider.size / 2;
 
         //碰撞体底面顶点坐标
-        Vector3 vec3_1 = rota + obstacle.transform.forward * boxCollider.size.z / 2 + obstacle.transform.right * boxCollider.size.x / 2 - obstacle.transform.up * boxCollider.size.y / 2;
-        Vector3 vec3_2 = rota + obstacle.transform.forward * boxCollider.size.z / 2 - obstacle.transform.right * boxCollider.size.x / 2 - obstacle.transform.up * boxCollider.size.y / 2;
-        Vector3 vec3_3 = rota - obstacle.transform.forward * boxCollider.size.z / 2 + obstacle.transform.right * boxCollider.size.x / 2 - obstacle.transform.up * boxCollider.size.y / 2;
-        Vector3 vec3_4 = rota - obstacle.transform.forward * boxCollider.size.z / 2 - obstacle.transform.right * boxCollider.size.x / 2 - obstacle.transform.up * boxCollider.size.y / 2;
+        Vector3 vec3_1 = obstacle.transform.TransformPoint(boxCollider.center + new Vector3(half.x, -half.y, half.z));
+        Vector3 vec3_2 = obstacle.transform.TransformPoint(boxCollider.center + new Vector3(-half.x, -half.y, half.z));
+        Vector3 vec3_3 = obstacle.transform.TransformPoint(boxCollider.center + new Vector3(half.x, -half.y, -half.z));
+        Vector3 vec3_4 = obstacle.transform.TransformPoint(boxCollider.center + new Vector3(-half.x, -half.y, -half.z));
         rects[0] = vec3_1;
         rects[1] = vec3_2;
         rects[2] = vec3_3;

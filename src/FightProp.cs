@@ -16,6 +16,7 @@ public class FightProp : IDisposable
     private GameObject moveTarget;
 
     private Sequence sequence;
+    private Tweener delayTweener;
     private int id;
     private bool isFree;
     private float lifeTime;
@@ -99,6 +100,7 @@ public class FightProp : IDisposable
         // Resetting lifeTime lets the next flight use its computed speed again.
         lifeTime = 0f;
         sequence.Kill();
+        delayTweener.Kill();
     }
 
     /// <summary>
@@ -128,7 +130,7 @@ public class FightProp : IDisposable
         float timer = 0f;
         // Tweening a dummy value from 0 to 1 over callback_time acts as a delay before the homing
         // flight starts.
-        DOTween.To(()=>timer, (x) => {
+        delayTweener = DOTween.To(()=>timer, (x) => {
             timer = x;
         },1f, callback_time).OnComplete(()=> {
             // Stops any running jump so it does not fight the homing movement.
@@ -170,7 +172,7 @@ public class FightProp : IDisposable
             {
                 speed = 1;
             }
-            prop.transform.position = Vector3.MoveTowards(prop.transform.position, moveTarget.transform.position, speed);
+            prop.transform.position = Vector3.MoveTowards(prop.transform.position, moveTarget.transform.position + moveOffset, speed);
         }
     }
     

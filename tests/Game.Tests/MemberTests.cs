@@ -66,9 +66,10 @@ public class MemberTests
         Near(r[0], p + V(-0.5f, 0, -0.5f)); Near(r[3], p + V(0.5f, 0, 0.5f));
         m.SetEulerAngles(0, 90, 0); Near(m.GetRight(), Vector3.back);
         m.SetScale(2, 2, 2); Near(m.GetScale(), 2 * Vector3.one);
+        Near(m.GetColliderRect()[0], p + V(1, 0, -1)); // turned and scaled with the collider
         Assert.Equal(7, m.GetMemberId());
         Drop(m, go, cam, t);
-        Assert.Null(m.GetGameObject()); Near(m.GetPosition(), p);
+        Assert.Null(m.GetGameObject()); Near(m.GetPosition(), p); Near(m.GetCenterPosition(), p);
     }
 
     [Fact]
@@ -83,6 +84,9 @@ public class MemberTests
         Assert.Same(C("Bullet/Hand"), a.transform.parent); Near(a.transform.localPosition, Vector3.zero);
         m.AddChild(b, "root", false); Assert.Same(go.transform, b.transform.parent);
         m.RemoveChild(a); Assert.Null(a.transform.parent);
+        var hand = C("Bullet/Hand").gameObject;
+        m.SetNodeActive("Hand", false); Assert.False(hand.activeSelf);
+        m.SetNodeActive("Hand", false, true); Assert.True(hand == null);
         m.CreateModel("TMember/Gun", "Weapon");
         var gun = C("Weapon/Gun(Clone)").gameObject;
         m.SetModelActive("TMember/Gun", false); Assert.False(gun.activeSelf);
@@ -110,7 +114,13 @@ public class MemberTests
         Host.Frames(6); Near(t.position, q); Near(t.forward, Vector3.back);
         m.HitBack(q.x, 0, q.z - 3, 1);
         Host.Frames(11); Near(t.position, q += Vector3.forward);
+        int reached = 0;
+        m.SetSpeed(10); m.GotoPosition(q.x, 0, q.z + 1, id => reached = id);
+        Host.Frames(6); Near(t.position, q += Vector3.forward); Assert.Equal(11, reached);
+        m.GotoPosition(q.x + 1, 0, q.z); Host.Frames(2); m.Stop();
+        Host.Frames(6); Near(t.position, q + 0.4f * Vector3.right); m.SetPosition(q.x, q.y, q.z);
         m.InitSequence(); m.AddShake(0.3f, 0.3f, 0.1f); m.AddMove(1, 0, 0.1f, 2); m.AddScale(3, 0.1f);
+        m.GotoPosition(q.x + 5, 0, q.z); // blocked until the sequence ends
         Host.Frames(3); Near(t.position, q);
         m.PlaySequence();
         Host.Frames(20); Near(t.position, q += 2 * Vector3.right); Near(t.localScale, 3 * Vector3.one);
@@ -134,11 +144,13 @@ public class MemberTests
         wall.AddComponent<BoxCollider>().size = V(4, 4, 1);
         wall.transform.position = P + V(0, 1, 5);
         void Aim(string type) => m.CreateAimLine("Public_VFX/aimline", "Bullet", 100, 0.2f, type);
+        m.CreateAimLine("Public_VFX/none"); // no model: nothing made
         m.SetAimPosition(P.x + 3, 0, 8); Aim("line");
         var line = go.GetComponentInChildren<LineRenderer>();
         Assert.True(line.enabled && line.startWidth == 0.2f); Near(line.GetPosition(0), P + V(0, 1, 0.6f));
         Near(line.GetPosition(1), P + V(0, 1, 2.55f)); Near(line.GetPosition(2), P + V(0, 1, 4.5f));
         m.ClearAimLine(); Assert.False(line.enabled);
+        m.CreateAimLine("Public_VFX/aimline", "Bullet", 3); Assert.False(line.enabled); // the wall is beyond 3
         wall.tag = "Penetrating"; Aim("line"); Assert.False(line.enabled);
         Aim("target"); Assert.True(line.enabled); Near(line.GetPosition(2), V(P.x + 3, 0, 8));
         Drop(m, go, wall);
@@ -182,7 +194,7 @@ public class MemberTests
     {
         string dir = Application.dataPath + "/Resources/Audio/";
         Directory.CreateDirectory(dir);
-        File.WriteAllText(dir + "hero_walk.wav", ""); File.WriteAllText(dir + "hit.wav", "");
+        File.WriteAllText(dir + "hit.wav", ""); // hero_walk ships with the game
         var m = Spawn(17, out var go);
         Transform t = go.transform; var au = go.GetComponent<AudioSource>();
         m.SetSpeed(5); m.TouchBegin(0, 1); Assert.True(au.isPlaying && au.loop && au.clip.name == "hero_walk");
@@ -203,14 +215,15 @@ public class MemberTests
         m.DoFlash(0.1f, 1);
         Host.Frames(5); Assert.True(rd.material.GetFloat("_Fresnel") > 0.9f);
         Host.Frames(6); Assert.Equal(0f, rd.material.GetFloat("_Fresnel"));
+        var shadow = new GameObject("TShadow"); m.SetShadowListObject(shadow);
         m.SetGhostTrail(true); m.SetShadowActive(false);
-        Assert.True(body.GetComponent<AboutVFXGhostTrail>().openGhostTrail && rd.shadowCastingMode == UnityEngine.Rendering.ShadowCastingMode.Off);
+        Assert.True(body.GetComponent<AboutVFXGhostTrail>().openGhostTrail && rd.shadowCastingMode == UnityEngine.Rendering.ShadowCastingMode.Off && !shadow.activeSelf);
         // A member without those parts (the cue ball) initializes and ignores them.
         Host.Prefab("tmember.ab", "Cue", typeof(WriteBall));
         var cue = new FightMember();
         cue.Initialize(18, "TMember/Cue", P.x, 0, -20, 0, 0, 0);
         cue.TouchBegin(1, 1); cue.PlayAnimation("Run"); cue.DoFlash(); cue.SetGhostTrail(true); cue.SetShadowActive(true);
         Assert.Equal(0, cue.GetBowlingTouchState());
-        Drop(cue, cue.GetGameObject()); Drop(m, go);
+        Drop(cue, cue.GetGameObject()); Drop(m, go, shadow);
     }
 }

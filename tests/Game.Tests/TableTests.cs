@@ -241,6 +241,9 @@ public class TableTests
         var box = Obs(31, "Box", 1, 2, face: 90);
         var r = box.GetColliderRect();
         for (int i = 0; i < 4; i++) N(r[i], i < 2 ? 3 : -1, -0.5f, i % 2 == 0 ? 1 : 3);
+        box.GetGameObject().GetComponent<BoxCollider>().center = new Vector3(0.5f, 0, 0);
+        box.SetScale(1.5f, 1, 0.5f);
+        N(box.GetColliderRect()[0], 2, -0.5f, -0.25f); // center and size turned and scaled
         var pin = Obs(32, "Pin");
         Assert.All(pin.GetColliderRect(), v => N(v, 0, 0, 0));
         box.Dispose(); pin.Dispose();
@@ -266,20 +269,22 @@ public class TableTests
 
         var target = new GameObject("target");
         target.transform.position = new Vector3(3, 0, 6);
-        p.MoveToTarget(target, 0, 0, 0, 0.1f);
+        p.MoveToTarget(target, 0.5f, 0, 0, 0.1f);
         void Fly(int n) { for (int i = 0; i < n; i++) { Host.Frames(1); p.Update(); } }
         Fly(3);
         N(p.GetPosition(), 3, 0, 0);
         Fly(25);
-        N(p.GetPosition(), 3, 0, 6);
+        N(p.GetPosition(), 3.5f, 0, 6);
 
         p.DoJump(0, 0, -4, 0.2f);
         Host.Frames(2);
+        p.MoveToTarget(target, 0, 0, 0, 0.1f);
         p.Dispose();
         Vector3 at = p.GetPosition();
         Fly(10);
         Assert.True(at == p.GetPosition() && p.CheckIsFree() && !p.IsAvtive());
         p.ReInit(0, 0, 1);
+        Fly(10); // the flight asked before Dispose is gone
         Assert.True(!p.CheckIsFree() && p.IsAvtive() && p.GetPosition() == new Vector3(0, 0, 1));
         p.SetActive(false);
         Assert.False(p.IsAvtive());
