@@ -469,6 +469,7 @@ public class UIManager : Singleton<UIManager>
             if (nodeB == null)
             {
                 Debug.LogWarning($"FightMember.GetMemberChild {node} 为空");
+                return;
             }
 
             Transform[] transforms = nodeB.transform.GetComponentsInChildren<Transform>();

@@ -157,6 +157,7 @@ public class UITests
         Assert.True(node.transform.childCount == 0 && node != null && m == null);
         Kill(loose); UI.CreateModelToUIObject(holder, "TuiModel/Ball", "none"); // missing node: at the scene root
         loose = GameObject.Find("Ball(Clone)"); Assert.True(loose.transform.parent == null);
+        UI.RemoveModelFromUIObject(holder, "none"); Assert.True(loose != null && node != null); // missing node: removes nothing
         Kill(holder, bare, loose);
     }
 
