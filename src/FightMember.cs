@@ -394,6 +394,7 @@ public class FightMember : IDisposable
 		{
 			audioSource.clip = (Resources.Load("Audio/" + audioName) as AudioClip);
 			audioSource.loop = isLoop;
+			playTime = 0f;
 			audioSource.Play();
 		}
 	}
@@ -1187,7 +1188,7 @@ public class FightMember : IDisposable
 			weapon = GetMemberChild("Weapon" + text);
 			if ((bool)weapon)
 			{
-				weapon.layer = SortingLayer.GetLayerValueFromName("Body");
+				weapon.layer = LayerMask.NameToLayer("Body");
 				weapon.tag = "MonsterWeapon";
 				if (!weapon.TryGetComponent(out weaponBoxCollider))
 				{
@@ -1333,8 +1334,8 @@ public class FightMember : IDisposable
 	}
 
 	/// <summary>
-	/// A new push is ignored while one is still playing. A bullet position of zero, or one that
-	/// lands on world zero after y is replaced, falls back to pushing straight backward.
+	/// A new push is ignored while one is still playing. A bullet position of zero falls back to
+	/// pushing straight backward.
 	/// </summary>
 	public void HitBack(float bulletpos_x, float bulletpos_y, float bulletpos_z, float distance = 1f)
 	{
@@ -1343,7 +1344,7 @@ public class FightMember : IDisposable
 			HitBackSequence = DOTween.Sequence();
 			Vector3 vector = VectorHelper.ToVector3(bulletpos_x, member.transform.position.y, bulletpos_z);
 			Vector3 vector2 = member.transform.forward * -1f;
-			if (vector != Vector3.zero)
+			if (VectorHelper.ToVector3(bulletpos_x, bulletpos_y, bulletpos_z) != Vector3.zero)
 			{
 				vector2 = member.transform.position - vector;
 				vector2.Normalize();
@@ -1480,11 +1481,11 @@ public class FightMember : IDisposable
 		// and nothing is parented again.
 		AddChild(gameObject, startNode, toZeroPos: true);
 		// Any type other than "target" is treated as "line": it casts along the start node's
-		// forward and stops at the first hit, and a "Penetrating" hit leaves the line as it was.
-		// The line has three points, the middle one at the halfway mark.
+		// forward (the member's without one) and stops at the first hit, and a "Penetrating" hit
+		// leaves the line as it was. The line has three points, the middle one at the halfway mark.
 		if (type == "line" || !(type == "target"))
 		{
-			ray = new Ray(position, GetMemberChild(startNode).transform.forward);
+			ray = new Ray(position, (GetMemberChild(startNode) != null) ? GetMemberChild(startNode).transform.forward : member.transform.forward);
 			if (Physics.Raycast(ray, out hit, distance))
 			{
 				if (hit.transform.tag == "Penetrating")

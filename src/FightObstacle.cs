@@ -264,9 +264,9 @@ public class FightObstacle : System.IDisposable
     }
 
     /// <summary>
-    /// Only objects without a Rigidbody and tagged "Ball" get an event component. A collider that
-    /// is not a trigger gets a TriggerEvent; otherwise it gets a CollisionEvent. The own collider
-    /// is used before a child's.
+    /// Only objects without a Rigidbody and tagged "Ball" get an event component. A trigger
+    /// collider gets a TriggerEvent; otherwise it gets a CollisionEvent. The own collider is used
+    /// before a child's.
     /// </summary>
     private void AddColliderOrTrigger()
     {
@@ -279,7 +279,7 @@ public class FightObstacle : System.IDisposable
                 {
                     col = obstacle.GetComponentInChildren<Collider>();
                 }
-                if (col != null && col.isTrigger == false)
+                if (col != null && col.isTrigger)
                 {
                     triggerEvent = col.gameObject.AddComponent<TriggerEvent>();
                     triggerEvent.id = id;

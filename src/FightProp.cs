@@ -140,7 +140,8 @@ public class FightProp : IDisposable
                 moveOffset = new Vector3(offset_x, offset_y, offset_z);
             }
             moveTarget = target;
-            if (prop)
+            lifeTime = 0f;
+            if (prop && target)
             {
                 float num = Vector3.Distance(prop.transform.position, target.transform.position);
                 // Speed is distance per frame, chosen so arrival takes about flyTime at the

@@ -78,10 +78,11 @@ public class GameInit : LuaClient
     {
         GameLoop.onUpdate?.Invoke();
 
-        // The done flag is reset after use, so InitGame runs once per completed config load.
+        // The done flag is reset before use, so InitGame runs once per completed config load,
+        // even when it throws.
         if (Singleton<ConfigManager>.GetInstance().isDone) {
-            InitGame();
             Singleton<ConfigManager>.GetInstance().isDone = false;
+            InitGame();
         }
 
         // Lua is only called once InitGame has finished binding its functions.

@@ -181,8 +181,7 @@ public class UIManager : Singleton<UIManager>
                 Vector3 aim = aimPos - VectorHelper.ToVector3(writeBall.transform.position.x, 0, writeBall.transform.position.z);
 
                 RaycastHit aimHit;
-                // The sweep only reports true when something lies within 10 units along the aim;
-                // the first such lined-up hole ends the loop via break.
+                // The sweep only reports true when something lies within 10 units along the aim.
                 if (rigidbody.SweepTest(aim.normalized, out aimHit, 10))
                 {
                     float mag = holeToObs.magnitude;
@@ -193,7 +192,6 @@ public class UIManager : Singleton<UIManager>
                         structdata.aimDir = aimDir;
                         structdata.aimPos = aimPos;
                         structdata.isGoal = true;
-                        break;
                     }
                 }
 
@@ -523,14 +521,18 @@ public class UIManager : Singleton<UIManager>
         }
 
         float pos = item.width;
+        float scroll = list.scrollPane.posX;
         if (list.layout == ListLayoutType.SingleColumn)
-            pos += list.lineGap;
+        {
+            pos = item.height + list.lineGap;
+            scroll = list.scrollPane.posY;
+        }
         else if (list.layout == ListLayoutType.SingleRow)
             pos += list.columnGap;
-        // Index = horizontal scroll / (item width + gap), rounded half away from zero; e.g. posX
-        // 250, width 90, gap 10 gives 3. Only horizontal offset and the first item's width are
-        // used.
-        return (int)Math.Round((decimal)(list.scrollPane.posX / pos), 0, MidpointRounding.AwayFromZero);
+        // Index = scroll / (item size + gap), rounded half away from zero; e.g. posX 250, width
+        // 90, gap 10 gives 3. A single column uses the vertical scroll and the first item's
+        // height, other layouts the horizontal scroll and its width.
+        return (int)Math.Round((decimal)(scroll / pos), 0, MidpointRounding.AwayFromZero);
     }
 
     /// <summary>

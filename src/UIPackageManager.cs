@@ -109,13 +109,13 @@ public class UIPackageManager : Singleton<UIPackageManager>
             string uiBundleDesName = $"{type}_fui".StringToAB();
             string uiBundleResName = $"{type}".StringToAB();
             ABResources resourcesComponent = APP.ABResources;
-            // Unlike AddPackage, this version has no already-loaded check and always passes both
-            // bundles.
+            // Unlike AddPackage, this version has no already-loaded check. As there, a package
+            // without a resource bundle keeps its resources in the description bundle.
             await resourcesComponent.LoadBundleAsync(uiBundleDesName);
             await resourcesComponent.LoadBundleAsync(uiBundleResName);
             AssetBundle uiBundleDes = resourcesComponent.GetAssetBundle(uiBundleDesName);
             AssetBundle uiBundleRes = resourcesComponent.GetAssetBundle(uiBundleResName);
-            UIPackage uiPackage = UIPackage.AddPackage(uiBundleDes, uiBundleRes);
+            UIPackage uiPackage = uiBundleRes != null ? UIPackage.AddPackage(uiBundleDes, uiBundleRes) : UIPackage.AddPackage(uiBundleDes);
             if (!packages.ContainsKey(type))
             {
                 packages.Add(type, uiPackage);

@@ -75,7 +75,7 @@ namespace FairyGUI
 
     public class ScrollPane
     {
-        public float posX;
+        public float posX, posY;
     }
 
     public enum ListLayoutType { SingleColumn, SingleRow }

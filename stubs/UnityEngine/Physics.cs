@@ -45,11 +45,6 @@ namespace UnityEngine
         public static int NameToLayer(string name) => name == null ? -1 : Array.IndexOf(builtIn, name);
     }
 
-    public struct SortingLayer
-    {
-        public static int GetLayerValueFromName(string name) => 0;
-    }
-
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;

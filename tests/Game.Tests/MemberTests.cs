@@ -151,6 +151,7 @@ public class MemberTests
         Near(line.GetPosition(1), P + V(0, 1, 2.55f)); Near(line.GetPosition(2), P + V(0, 1, 4.5f));
         m.ClearAimLine(); Assert.False(line.enabled);
         m.CreateAimLine("Public_VFX/aimline", "Bullet", 3); Assert.False(line.enabled); // the wall is beyond 3
+        m.CreateAimLine("Public_VFX/aimline", "None"); Assert.True(line.enabled); Near(line.GetPosition(2), P + V(0, 0, 4.5f)); m.ClearAimLine(); // no start node: from the member
         wall.tag = "Penetrating"; Aim("line"); Assert.False(line.enabled);
         Aim("target"); Assert.True(line.enabled); Near(line.GetPosition(2), V(P.x + 3, 0, 8));
         Drop(m, go, wall);
@@ -164,7 +165,7 @@ public class MemberTests
         GameObject col = go.transform.Find("Collider").gameObject, weapon = go.transform.Find("Weapon").gameObject;
         Collider Other(string tag, int id) { var o = new GameObject("T" + tag) { tag = tag }; o.AddComponent<TriggerEvent>().id = id; return o.AddComponent<BoxCollider>(); }
         Collider pl = Other("Player", 16), ob = Other("Obstacle", 30);
-        m.SetNpcFlag(true); Assert.Equal("Monster", col.tag);
+        m.SetNpcFlag(true); Assert.Equal("Monster", col.tag); Assert.Equal(LayerMask.NameToLayer("Body"), weapon.layer);
         string mm = "callback_member_member_collision 15 16", mo = "callback_member_obstacle_collision 15 30", wm = "callback_weapon_member_collision 15 ";
         int a = N(mm), b = N(mo), c = N(wm);
         void Enter(GameObject g, Collider o) => g.SendMessage("OnTriggerEnter", o);

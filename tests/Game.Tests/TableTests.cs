@@ -207,30 +207,30 @@ public class TableTests
         var bowl = new GameObject("bowl") { tag = "Bowling" };
         var bc = bowl.AddComponent<SphereCollider>();
         bowl.AddComponent<CollisionEvent>().id = 5;
-        var pin = Obs(21, "Pin", tag: "Ball");
-        var pg = pin.GetGameObject();
-        var te = pg.GetComponent<TriggerEvent>();
-        pg.SendMessage("OnTriggerEnter", bc);
-        Assert.True(Logged(from, "callback_bowling_obstacle_collision 5 21"));
+        var pinT = Obs(22, "PinT", tag: "Ball"); // a trigger collider reports trigger enter and stay
+        var tg = pinT.GetGameObject();
+        var te = tg.GetComponent<TriggerEvent>();
+        tg.SendMessage("OnTriggerEnter", bc);
+        Assert.True(Logged(from, "callback_bowling_obstacle_collision 5 22"));
         int stays = 0;
         te.onStayAction = _ => stays++;
-        pg.SendMessage("OnTriggerStay", bc);
-        pg.SendMessage("OnTriggerStay", bc);
+        tg.SendMessage("OnTriggerStay", bc);
+        tg.SendMessage("OnTriggerStay", bc);
         Assert.Equal(1, stays);
         Host.Frames(6);
-        pg.SendMessage("OnTriggerStay", bc);
+        tg.SendMessage("OnTriggerStay", bc);
         Assert.Equal(2, stays);
 
-        var pinT = Obs(22, "PinT", tag: "Ball");
-        var tg = pinT.GetGameObject();
-        tg.SendMessage("OnCollisionEnter", new Collision(bc, new ContactPoint(Vector3.zero, Vector3.up)));
-        Assert.True(Logged(from, "callback_bowling_obstacle_collision 5 22"));
+        var pin = Obs(21, "Pin", tag: "Ball"); // a solid collider reports collisions
+        var pg = pin.GetGameObject();
+        pg.SendMessage("OnCollisionEnter", new Collision(bc, new ContactPoint(Vector3.zero, Vector3.up)));
+        Assert.True(Logged(from, "callback_bowling_obstacle_collision 5 21"));
         var ground = new GameObject("ground") { tag = "Ground" }.AddComponent<BoxCollider>();
-        tg.SendMessage("OnCollisionEnter", new Collision(ground));
-        Assert.False(Logged(from, "callback_bowling_obstacle_collision 0 22"));
-        pinT.SetCanCollision(true);
-        tg.SendMessage("OnCollisionEnter", new Collision(ground));
-        Assert.True(Logged(from, "callback_bowling_obstacle_collision 0 22"));
+        pg.SendMessage("OnCollisionEnter", new Collision(ground));
+        Assert.False(Logged(from, "callback_bowling_obstacle_collision 0 21"));
+        pin.SetCanCollision(true);
+        pg.SendMessage("OnCollisionEnter", new Collision(ground));
+        Assert.True(Logged(from, "callback_bowling_obstacle_collision 0 21"));
         Object.Destroy(bowl); Object.Destroy(ground.gameObject); pin.Dispose(); pinT.Dispose();
     }
 

@@ -202,9 +202,9 @@ public class UITests
         UI.HideFps(); Assert.False((bool)on.GetValue(gui));
         var list = new GList { layout = ListLayoutType.SingleRow, columnGap = 10, lineGap = 30 };
         Assert.Equal(-1, UI.GetFirstChildInGList(list));
-        list.AddChild(new GObject { width = 90 });
+        list.AddChild(new GObject { width = 90, height = 50 });
         list.scrollPane.posX = 250; Assert.Equal(3, UI.GetFirstChildInGList(list));
-        list.layout = ListLayoutType.SingleColumn; Assert.Equal(2, UI.GetFirstChildInGList(list));
+        list.scrollPane.posY = 400; list.layout = ListLayoutType.SingleColumn; Assert.Equal(5, UI.GetFirstChildInGList(list)); // vertical
         GameObject body = Go("TuiBody", typeof(Rigidbody)), bare = Go("TuiBare");
         UI.RigidbodyAddForce(body, 50, 0, 0); // 50 * 0.02 s
         Assert.Equal((1f, -1f), (UI.GetVelocityMagnitude(body), UI.GetVelocityMagnitude(bare)));
